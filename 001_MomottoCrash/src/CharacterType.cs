@@ -1,0 +1,13 @@
+namespace MomottoCrash
+{
+    // キャラクタータイプ
+    public enum CharacterType
+    {
+        // ダイア
+        Daia,
+        // ヒカル
+        Hikaru,
+        // セイカ
+        Seika
+    }
+}
