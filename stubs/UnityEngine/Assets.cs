@@ -1,0 +1,125 @@
+// Engine stand-in (plain): assets are blank placeholders; renderers, Animator and particles store what
+// is set and draw nothing.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Sprite : Object
+    {
+    }
+
+    public class Texture : Object
+    {
+    }
+
+    public class Texture2D : Texture
+    {
+    }
+
+    public class Shader : Object
+    {
+        public static int PropertyToID(string name) => name.GetHashCode();
+    }
+
+    public class Material : Object
+    {
+        private readonly Dictionary<string, object> _values = new();
+
+        public Material()
+        {
+        }
+
+        public Material(Material source)
+        {
+            if (source != null) _values = new Dictionary<string, object>(source._values);
+        }
+
+        public Color color { get; set; } = Color.white;
+        public void SetFloat(string property, float value) => _values[property] = value;
+        public float GetFloat(string property) => _values.TryGetValue(property, out var v) ? (float)v : 0f;
+        public void SetColor(string property, Color value) => _values[property] = value;
+    }
+
+    public class MaterialPropertyBlock
+    {
+        private readonly Dictionary<string, object> _values = new();
+        public void SetFloat(string property, float value) => _values[property] = value;
+        public void SetColor(string property, Color value) => _values[property] = value;
+        public float GetFloat(string property) => _values.TryGetValue(property, out var v) ? (float)v : 0f;
+    }
+
+    /// <summary>A text asset; the host sets its text.</summary>
+    public class TextAsset : Object
+    {
+        public TextAsset()
+        {
+        }
+
+        public TextAsset(string text)
+        {
+            this.text = text;
+        }
+
+        public string text { get; set; } = "";
+    }
+
+    public class AnimationClip : Object
+    {
+        public float length { get; set; }
+    }
+
+    public class Renderer : Component
+    {
+        public bool enabled { get; set; } = true;
+        public Material material { get; set; } = new();
+        public Material sharedMaterial { get => material; set => material = value; }
+        public int sortingOrder { get; set; }
+        private MaterialPropertyBlock _block;
+        public void SetPropertyBlock(MaterialPropertyBlock block) => _block = block;
+        public void GetPropertyBlock(MaterialPropertyBlock block) { }
+    }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+        public bool flipX { get; set; }
+    }
+
+    public class Animator : Behaviour
+    {
+        private readonly Dictionary<int, object> _params = new();
+        /// <summary>Triggers set so far (stand-in only).</summary>
+        public readonly List<string> Triggers = new();
+
+        public float speed { get; set; } = 1f;
+        public static int StringToHash(string name) => name.GetHashCode();
+        public void SetBool(string name, bool value) => _params[StringToHash(name)] = value;
+        public void SetBool(int id, bool value) => _params[id] = value;
+        public bool GetBool(string name) => GetBool(StringToHash(name));
+        public bool GetBool(int id) => _params.TryGetValue(id, out var v) && (bool)v;
+        public void SetFloat(string name, float value) => _params[StringToHash(name)] = value;
+        public void SetFloat(int id, float value) => _params[id] = value;
+        public void SetInteger(string name, int value) => _params[StringToHash(name)] = value;
+
+        public void SetTrigger(string name) => Triggers.Add(name);
+        public void SetTrigger(int id) => Triggers.Add(id.ToString());
+        public void Play(string stateName, int layer = -1, float normalizedTime = 0f) => Triggers.Add(stateName);
+    }
+
+    public class ParticleSystem : Component
+    {
+        public bool isPlaying { get; private set; }
+        public void Play() => isPlaying = true;
+        public void Play(bool withChildren) => isPlaying = true;
+        public void Stop() => isPlaying = false;
+        public void Stop(bool withChildren) => isPlaying = false;
+        public void Clear() { }
+    }
+
+    public class Camera : Behaviour
+    {
+        public static Camera main { get; set; }
+    }
+}
