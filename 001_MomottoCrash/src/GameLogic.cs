@@ -679,7 +679,7 @@ namespace MomottoCrash
             //決定の前にすでに初めて以上にクリアしているかどうか
             if (pre.ClearType != MusicClearType.Perfect)
             {
-                if (pre.ClearType == MusicClearType.None || pre.ClearType == MusicClearType.Failed)
+                if (pre.ClearType == MusicClearType.NoPlay || pre.ClearType == MusicClearType.Failed)
                 {
                     if (_onePlayHolder.LatestGaugePercent >= _gaugeClearBorder)
                     {

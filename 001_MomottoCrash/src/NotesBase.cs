@@ -197,24 +197,4 @@ namespace MomottoCrash
             return x > _converter.LeftX && x < _converter.RightX;
         }
     }
-
-    /// <summary>
-    /// The NotesBase switch sends any value other than PressNote or KickNote to the cat pool.
-    /// </summary>
-    public enum NoteType
-    {
-        PressNote,
-        KickNote,
-        Cat
-    }
-
-    public enum TimingType
-    {
-        Miss,
-        Valid,
-        Bad,
-        Good,
-        Nice,
-        Great
-    }
 }

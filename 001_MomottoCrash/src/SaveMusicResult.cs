@@ -14,9 +14,9 @@ namespace MomottoCrash
             public int PlayCount;
 
             /// <summary>
-            /// Both None (never played) and Failed count as not cleared.
+            /// Both NoPlay (never played) and Failed count as not cleared.
             /// </summary>
-            public bool HasClear => ClearType != MusicClearType.None && ClearType != MusicClearType.Failed;
+            public bool HasClear => ClearType != MusicClearType.NoPlay && ClearType != MusicClearType.Failed;
         }
 
         //----------------------------------------

@@ -201,4 +201,48 @@ namespace UnityEngine
         /// <summary>Float range: both ends included.</summary>
         public static float Range(float min, float max) => min + (float)_random.NextDouble() * (max - min);
     }
+
+    /// <summary>A curve of keys (time, value), evaluated linearly between them; no keys is the identity.</summary>
+    [Serializable]
+    public class AnimationCurve
+    {
+        public Keyframe[] keys = Array.Empty<Keyframe>();
+
+        public AnimationCurve()
+        {
+        }
+
+        public AnimationCurve(params Keyframe[] keys)
+        {
+            this.keys = keys;
+        }
+
+        public float Evaluate(float time)
+        {
+            if (keys.Length == 0) return time;
+            if (time <= keys[0].time) return keys[0].value;
+            for (var i = 1; i < keys.Length; i++)
+            {
+                if (time > keys[i].time) continue;
+                var a = keys[i - 1];
+                var b = keys[i];
+                return Mathf.Lerp(a.value, b.value, Mathf.InverseLerp(a.time, b.time, time));
+            }
+
+            return keys[^1].value;
+        }
+    }
+
+    [Serializable]
+    public struct Keyframe
+    {
+        public float time;
+        public float value;
+
+        public Keyframe(float time, float value)
+        {
+            this.time = time;
+            this.value = value;
+        }
+    }
 }

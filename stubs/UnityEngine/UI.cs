@@ -89,6 +89,12 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick { get; set; } = new();
     }
 
+    public class Scrollbar : Selectable
+    {
+        public float size { get; set; }
+        public float value { get; set; }
+    }
+
     public class Slider : Selectable
     {
         private float _value;
