@@ -47,10 +47,10 @@ namespace MomottoCrash
         public IObservable<int> OnGaugeChanged => _gaugeRp;
         private readonly Subject<Unit> _gameEnd = new();
         private readonly Subject<Unit> _gamePause = new();
-        private readonly Subject<(string, float)> _showSubtitle = new();
+        private readonly Subject<(string text, float duration)> _showSubtitle = new();
         public IObservable<Unit> OnGameEnd => _gameEnd;
         public IObservable<Unit> OnGamePause => _gamePause;
-        public IObservable<(string, float)> OnShowSubtitle => _showSubtitle;
+        public IObservable<(string text, float duration)> OnShowSubtitle => _showSubtitle;
         public int GaugeMaxValue { get; private set; }
         private bool _beatInitialized;
 
@@ -164,9 +164,8 @@ namespace MomottoCrash
                 //キャラクター交代
                 if (beatType.HasFlagNoBoxing(BeatType.DestroyChange) && _onePlayHolder.IsStoryMode)
                 {
-                    // Characters advance in the order Momoka, Hikaru, Seika, Daia. From Daia, no
-                    // change happens.
-                    if (_gameService.CurrentCharacter == CharacterType.Momoka)
+                    // Characters advance in the order Daia, Hikaru, Seika, Daia.
+                    if (_gameService.CurrentCharacter == CharacterType.Daia)
                         _gameService.ChangeCharacter(CharacterType.Hikaru);
                     else if (_gameService.CurrentCharacter == CharacterType.Hikaru)
                         _gameService.ChangeCharacter(CharacterType.Seika);
@@ -408,7 +407,7 @@ namespace MomottoCrash
                 anyPressedTmp = true;
 
                 // 判定範囲に入っているので、入力チェック
-                if (!(note.NoteType == NoteType.SpaceNote ? pressNow : kickNow))
+                if (!(note.NoteType == NoteType.PressNote ? pressNow : kickNow))
                 {
                     note.ValidInput(ct).Forget();
                     isMissTmp = true;
@@ -565,7 +564,7 @@ namespace MomottoCrash
                 }
 
                 _faceController.SetTiming(TimingType.Perfect, TimingUIType.NekoEnd); // Nekoとして表示しない
-                _cachedCat.Press(TimingType.Perfect).Forget(); // Perfectの猫としてたべた
+                _cachedCat.Press(TimingType.Perfect, ct).Forget(); // Perfectの猫としてたべた
                 _cachedCat = null;
                 _cutInController.Hide();
                 _scoreRp.Value += 100;
@@ -599,13 +598,13 @@ namespace MomottoCrash
         /// </summary>
         private void AddRemain(NoteType noteType)
         {
-            if (noteType != NoteType.SpaceNote && noteType != NoteType.KickNote) return;
+            if (noteType != NoteType.PressNote && noteType != NoteType.KickNote) return;
 
-            var list = noteType == NoteType.SpaceNote ? _remainSoulA : _remainSoulB;
+            var list = noteType == NoteType.PressNote ? _remainSoulA : _remainSoulB;
             // Each key keeps at most 8 remain objects; misses past that add none.
             if (list.Count >= 8) return;
 
-            var remainObj = noteType == NoteType.SpaceNote
+            var remainObj = noteType == NoteType.PressNote
                 ? _noteObjectPool.RentSoulARemain()
                 : _noteObjectPool.RentSoulBRemain();
 

@@ -166,8 +166,8 @@ namespace MomottoCrash
                         // Anything that is not NoteA becomes type B, including ticks flagged as
                         // both.
                         var noteType = beatAction.BeatActionType.HasFlagNoBoxing(BeatType.NoteA)
-                            ? NoteType.A
-                            : NoteType.B;
+                            ? NoteType.PressNote
+                            : NoteType.KickNote;
                         // Speed is the base note speed scaled by the player's saved high-speed
                         // rate.
                         var notes = new Notes(time, _gameSettings.DefaultNotesSpeed * _saveManager.Current.HighSpeedRate, noteType,

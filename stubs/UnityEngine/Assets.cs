@@ -7,6 +7,31 @@ namespace UnityEngine
 {
     public class Sprite : Object
     {
+        public Texture2D texture { get; private set; }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new() { texture = texture };
+    }
+
+    public struct Rect
+    {
+        public float x;
+        public float y;
+        public float width;
+        public float height;
+
+        public Rect(float x, float y, float width, float height)
+        {
+            this.x = x;
+            this.y = y;
+            this.width = width;
+            this.height = height;
+        }
+    }
+
+    public enum TextureFormat
+    {
+        RGB24,
+        RGBA32,
     }
 
     public class Texture : Object
@@ -15,6 +40,27 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
+        public Texture2D()
+        {
+        }
+
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain)
+        {
+            this.width = width;
+            this.height = height;
+        }
+
+        public int width { get; private set; }
+        public int height { get; private set; }
+
+        /// <summary>Takes the size from a PNG header; the pixels are not decoded.</summary>
+        public bool LoadImage(byte[] data)
+        {
+            if (data.Length < 24) return false;
+            width = data[16] << 24 | data[17] << 16 | data[18] << 8 | data[19];
+            height = data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23];
+            return true;
+        }
     }
 
     public class Shader : Object
@@ -37,7 +83,9 @@ namespace UnityEngine
 
         public Color color { get; set; } = Color.white;
         public void SetFloat(string property, float value) => _values[property] = value;
+        public void SetFloat(int id, float value) => _values[id.ToString()] = value;
         public float GetFloat(string property) => _values.TryGetValue(property, out var v) ? (float)v : 0f;
+        public float GetFloat(int id) => GetFloat(id.ToString());
         public void SetColor(string property, Color value) => _values[property] = value;
     }
 
@@ -45,6 +93,7 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, object> _values = new();
         public void SetFloat(string property, float value) => _values[property] = value;
+        public void SetFloat(int id, float value) => _values[id.ToString()] = value;
         public void SetColor(string property, Color value) => _values[property] = value;
         public float GetFloat(string property) => _values.TryGetValue(property, out var v) ? (float)v : 0f;
     }
@@ -85,6 +134,7 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }
+        public string sortingLayerName { get; set; }
     }
 
     public class Animator : Behaviour
@@ -106,6 +156,8 @@ namespace UnityEngine
         public void SetTrigger(string name) => Triggers.Add(name);
         public void SetTrigger(int id) => Triggers.Add(id.ToString());
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f) => Triggers.Add(stateName);
+        public void CrossFade(string stateName, float duration) => Triggers.Add(stateName);
+        public void CrossFadeInFixedTime(string stateName, float duration) => Triggers.Add(stateName);
     }
 
     public class ParticleSystem : Component

@@ -131,3 +131,19 @@ namespace UnityEngine.InputSystem
         public void Release(Key key) => Keys[key].Action.Release();
     }
 }
+
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        None,
+        Space,
+    }
+
+    /// <summary>The legacy input class, read from the same keyboard device.</summary>
+    public static class Input
+    {
+        public static bool GetKeyDown(KeyCode key) =>
+            key == KeyCode.Space && InputSystem.Keyboard.current[InputSystem.Key.Space].wasPressedThisFrame;
+    }
+}

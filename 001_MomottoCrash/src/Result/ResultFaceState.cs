@@ -24,13 +24,13 @@ namespace MomottoCrash.Result
         {
             Debug.Log(_saveHolder.LatestMusicClearType);
             
-            // Ranks S through SSS get the rare face centered at zero. Every other rank gets the
+            // Ranks M through MMM get the rare face centered at zero. Every other rank gets the
             // good face at the default offset.
             switch (_saveHolder.LatestMusicRank)
             {
-                case MusicRank.SSS:
-                case MusicRank.SS:
-                case MusicRank.S:
+                case MusicRank.MMM:
+                case MusicRank.MM:
+                case MusicRank.M:
                     _faceRenderer.sprite = _rareFace;
                     _faceTransform.localPosition = Vector2.zero;
                     break;
