@@ -15,6 +15,7 @@ namespace UnityEngine
         private static readonly List<Behaviour> _behaviours = new();
         private static readonly List<Object> _destroyQueue = new();
         private static readonly Dictionary<(Type, string), MethodInfo> _methods = new();
+        private static readonly Dictionary<Type, int> _orders = new();
         private static readonly FrameContext _context = new();
 
         /// <summary>Runs in each frame's input step, before anything else.</summary>
@@ -123,8 +124,13 @@ namespace UnityEngine
         private static IEnumerable<Behaviour> Ordered() =>
             _behaviours.Where(b => !b.IsDestroyed).OrderBy(ExecutionOrder);
 
-        private static int ExecutionOrder(Behaviour b) =>
-            b.GetType().GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0;
+        private static int ExecutionOrder(Behaviour b)
+        {
+            var type = b.GetType();
+            if (!_orders.TryGetValue(type, out var order))
+                _orders[type] = order = type.GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0;
+            return order;
+        }
 
         internal static void Register(GameObject go) => _objects.Add(go);
 
