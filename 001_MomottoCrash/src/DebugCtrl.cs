@@ -23,6 +23,7 @@ namespace MomottoCrash
 
         public void PostTick()
         {
+            Calculate(Keyboard.current, ref _debugIndex, _debugKeys, ShowDebugUI);
         }
 
         /// <summary>
