@@ -7,6 +7,7 @@ using MomottoCrash;
 using MomottoCrash.ChapterSelect;
 using MomottoCrash.Credits;
 using MomottoCrash.Settings;
+using MornUGUI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -78,7 +79,10 @@ namespace Game.Tests
         public void J36_PanelGalleryShowsPiecesAndPages()
         {
             Host.NewWorld();
-            var save = Host.Resolve<SaveManager>(Host.BootRoot()).Current;
+            var root = Host.BootRoot();
+            var save = Host.Resolve<SaveManager>(root).Current;
+            var cursor = Host.Set(MornUGUIGlobal.I, "_buttonCursorClip", new AudioClip());
+            var sounds = Host.Get<AudioSource>(Host.Resolve<CommonSeSource>(root), "_audioSource").OneShots;
             save.GetCharacterAffinity("Daia").HavePeaceCount = 20;
             save.GetCharacterAffinity("Hikaru").HavePeaceCount = 3;
             var fsm = Host.Scene<MenuLifetimeScope>(out var scene, typeof(PanelPeaceState));
@@ -144,6 +148,8 @@ namespace Game.Tests
 
             Press(Input("_back"));
             Assert.Same(back, fsm.currentState);
+            // The move refused while expanded made no cursor sound.
+            Assert.Equal(4, sounds.Count(p => p.clip == cursor));
         }
 
         [Fact]
