@@ -436,11 +436,10 @@ namespace MomottoCrash
                         {
                             Debug.Log("[親密度アニメーション] レベルアップ！レベル" + _currentLevel + "→" +
                                       (_currentLevel + 1));
-                            // The label is set before the increment, so it still shows the old
-                            // level. The gauge is reset for the new level's segment size.
-                            _levelText.text = _currentLevel.ToString();
+                            // The gauge is reset for the new level's segment size.
                             _affinitySlider.value = 0;
                             _currentLevel++;
+                            _levelText.text = _currentLevel.ToString();
                             _affinitySlider.maxValue =
                                 (_levelConfig.GetRequiredMidLevelPointsForLevel(_currentLevel)) *
                                 (_levelConfig.MaxMidLevel - 1);
