@@ -7,7 +7,6 @@ using MomottoCrash;
 using MomottoCrash.Result;
 using MornLocalize;
 using MornUGUI;
-using MornUtil;
 using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -278,6 +277,114 @@ namespace Game.Tests
             }
 
             EngineLoop.Tick();
+        }
+
+        // ---- J15 character affinity
+
+        [Fact]
+        public void J15_AffinityGainsAMilestoneThenFillsStepByStep()
+        {
+            var a = AffinityScreen(1, 1, 0, 130);
+
+            Assert.True(SaveManagerUtil.TryLoad(out var file));
+            var saved = file.GetCharacterAffinity("Daia");
+            Assert.Equal((1, 2, 30, 2, false), (saved.Level, saved.MidLevel, saved.Point, saved.HavePeaceCount, saved.isCheckNewPeace));
+            var slider = Host.Get<Slider>(a.Controller, "_affinitySlider");
+            EngineLoop.TickUntil(() => !a.Controller.IsAnimating(), 300);
+            Assert.Equal(100f, slider.value);
+            Assert.True(a.Controller.IsShowReward());
+            Assert.True(Host.Get<ParticleSystem[]>(a.Controller, "_goalParticles")[0].isPlaying);
+
+            Step(a);
+            Assert.Equal((130f, false), (slider.value, a.Controller.IsShowReward()));
+            Assert.Equal(nameof(CharacterAffinityState), a.Fsm.currentState.name);
+
+            Step(a);
+            Assert.Equal("Done", a.Fsm.currentState.name);
+        }
+
+        /// <summary>
+        /// Max level 3, three milestones, 100 points a milestone on level 1 and 200 from level 2, two pieces a
+        /// milestone: the saved result, the presses the state takes to leave and the level label at the end.
+        /// </summary>
+        [Theory]
+        [InlineData(1, 1, 0, 250, MusicClearType.Clear, 2, 1, 0, 4, 1, "2")] // last milestone: next level, rest dropped
+        [InlineData(2, 1, 0, 250, MusicClearType.Clear, 2, 2, 50, 2, 2, "2")] // the level's own threshold
+        [InlineData(1, 1, 95, 500, MusicClearType.Failed, 1, 2, 5, 2, 2, "1")] // failed with D adds 10 only
+        [InlineData(3, 2, 0, 500, MusicClearType.Clear, 3, 3, 0, 2, 1, "3")] // the max level holds
+        [InlineData(3, 3, 0, 500, MusicClearType.Clear, 3, 3, 0, 0, 1, "3")] // already at max: nothing added
+        [InlineData(2, 3, 40, 100, MusicClearType.Clear, 3, 1, 100, 0, 1, "3")] // full milestones below max: level up first
+        public void AffinityPointsBecomeMilestonesAndLevels(int level, int mid, int point, int add, MusicClearType clear,
+            int newLevel, int newMid, int newPoint, int pieces, int presses, string label)
+        {
+            var a = AffinityScreen(level, mid, point, add, clear);
+
+            Assert.Equal(presses, PressUntilDone(a));
+
+            Assert.True(SaveManagerUtil.TryLoad(out var file));
+            var saved = file.GetCharacterAffinity("Daia");
+            Assert.Equal((newLevel, newMid, newPoint, pieces), (saved.Level, saved.MidLevel, saved.Point, saved.HavePeaceCount));
+            Assert.Equal(label, Host.Get<TextMeshProUGUI>(a.Controller, "_levelText").text);
+        }
+
+        private sealed record Affinity(ArborFSM Fsm, CharacterAffinityController Controller);
+
+        /// <summary>The affinity screen for Daia, whose save holds level/mid/point, after a play worth add points (rank D).</summary>
+        private static Affinity AffinityScreen(int level, int mid, int point, int add, MusicClearType clear = MusicClearType.Clear)
+        {
+            Host.NewWorld();
+            var root = Host.BootRoot();
+            var save = Host.Resolve<SaveManager>(root);
+            var stored = save.Current.GetCharacterAffinity("Daia");
+            (stored.Level, stored.MidLevel, stored.Point) = (level, mid, point);
+            save.Save();
+            var holder = Host.Resolve<OnePlaySaveHolder>(root);
+            (holder.LatestAddCharacterAffinityPoint, holder.LatestMusicClearType, holder.LatestMusicRank) = (add, clear, MusicRank.D);
+
+            var fsm = Host.Scene(out var scene, typeof(CharacterAffinityState));
+            var state = fsm.states[0].behaviours[0];
+            Host.Link(state, "_next", fsm.AddState("Done"));
+            var controller = Host.Set(state, "_affinityController", Child<CharacterAffinityController>(scene));
+            var config = Host.Set(controller, "_levelConfig", ScriptableObject.CreateInstance<CharacterAffinityLevelConfig>());
+            Host.Set(config, "_maxLevel", 3);
+            Host.Set(config, "_maxMidLevel", 3);
+            config.Thresholds.Add(new() { levelStart = 1, requiredMidLevelPoints = 100 });
+            config.Thresholds.Add(new() { levelStart = 2, requiredMidLevelPoints = 200 });
+            var points = ScriptableObject.CreateInstance<CharacterAffinityPointConfig>();
+            Host.Set(points, "_defaultGetPanelPeaceCount", 2);
+            Host.Set(controller, "_characterAffinityPointConfig", points);
+            Host.Set(controller, "_goalParticles", Enumerable.Range(0, 3).Select(_ => Child<ParticleSystem>(scene)).ToArray());
+            Host.Set(controller, "_midLevelUIs", Enumerable.Range(0, 2).Select(_ => new CharacterAffinityController.MidLevelUI
+            {
+                midLevelFlag = Child<Image>(scene), midLevelCell = Child<Image>(scene), glowFilter = Child<GlowFilter>(scene),
+            }).ToArray());
+            Own<TextMeshProUGUI>(controller, "_levelText", scene);
+            Own<Slider>(controller, "_affinitySlider", scene);
+            SceneBlanks.Fill(scene);
+            // The state is entered after the controller's Start, as when an earlier result state leads to it.
+            fsm.gameObject.SetActive(false);
+            EngineLoop.Tick();
+            fsm.gameObject.SetActive(true);
+            EngineLoop.Tick();
+            return new Affinity(fsm, controller);
+        }
+
+        /// <summary>One press of the state's action, then frames until the step has played.</summary>
+        private static void Step(Affinity a)
+        {
+            var action = Host.Get<InputActionReference>(a.Fsm.states[0].behaviours[0], "_inputAction").action;
+            action.Press();
+            EngineLoop.Tick();
+            action.Release();
+            EngineLoop.TickUntil(() => !a.Controller.IsAnimating(), 300);
+        }
+
+        private static int PressUntilDone(Affinity a)
+        {
+            EngineLoop.TickUntil(() => !a.Controller.IsAnimating(), 300);
+            var presses = 0;
+            for (; presses < 6 && a.Fsm.currentState.name != "Done"; presses++) Step(a);
+            return presses;
         }
 
         // ---- helpers
