@@ -17,6 +17,7 @@ namespace UnityEngine.Video
     {
         private static readonly List<VideoPlayer> _all = new();
         private bool _preparing;
+        private long _frame = -1;
 
         static VideoPlayer()
         {
@@ -45,7 +46,17 @@ namespace UnityEngine.Video
         public bool isPrepared { get; private set; }
         public bool isPlaying { get; private set; }
         public double time { get; set; }
-        public long frame { get; set; } = -1;
+        /// <summary>Setting the frame seeks: time follows it.</summary>
+        public long frame
+        {
+            get => _frame;
+            set
+            {
+                _frame = value;
+                if (frameRate > 0) time = value / frameRate;
+            }
+        }
+
         public ulong frameCount => clip?.frameCount ?? 0;
         public double frameRate => clip?.frameRate ?? 0;
         public double length => clip?.length ?? 0;
@@ -69,7 +80,7 @@ namespace UnityEngine.Video
             isPlaying = false;
             isPrepared = false;
             time = 0;
-            frame = -1;
+            _frame = -1;
         }
 
         private void Advance(float dt)
@@ -90,17 +101,17 @@ namespace UnityEngine.Video
 
             if (!isPlaying || !isPrepared || clip == null) return;
             time += dt;
-            frame = (long)(time * clip.frameRate);
-            if (frame < (long)clip.frameCount) return;
+            _frame = (long)(time * clip.frameRate);
+            if (_frame < (long)clip.frameCount) return;
             loopPointReached?.Invoke(this);
             if (isLooping)
             {
                 time = 0;
-                frame = 0;
+                _frame = 0;
                 return;
             }
 
-            frame = (long)clip.frameCount;
+            _frame = (long)clip.frameCount;
             isPlaying = false;
         }
     }

@@ -53,6 +53,7 @@ namespace MomottoCrash.Map
 
         private void UpdateUI()
         {
+            _service.CurrentStepRp.Value = _moveChara.CurrentStep;
             var title = _moveChara.CurrentStep.CutSceneInfo.GetTitle(_saveManager.Current.Language);
             _service.Frame.SetText(title);
         }
