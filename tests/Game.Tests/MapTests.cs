@@ -95,13 +95,11 @@ namespace Game.Tests
             {
                 for (var i = 0; i < list.Count; i++)
                 {
-                    foreach (var f in new[] { "_upStep", "_rightStep", "_leftStep", "_tutorialMusicMemo" }) Host.Set<object>(list[i], f, null);
+                    foreach (var f in new[] { "_upStep", "_rightStep", "_leftStep", "_downStep", "_tutorialMusicMemo" }) Host.Set<object>(list[i], f, null);
                     if (i + 1 < list.Count) Link(list[i], "U", list[i + 1]);
                     if (i > 0 && list[i] != m.S.BossStep) Link(list[i], "D", list[i - 1]);
                 }
             }
-
-            Host.Set<MapStepMono>(m.S.BossStep, "_downStep", null);
         }
 
         private static void Link(MapStepMono from, string dir, MapStepMono to)
