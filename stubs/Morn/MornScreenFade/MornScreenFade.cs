@@ -17,18 +17,28 @@ namespace MornScreenFade
         [SerializeField] private Image _image;
         [SerializeField] private float _duration = 0.3f;
 
-        public UniTask FadeFillAsync(CancellationToken ct) => FadeAsync(1f, ct);
-        public UniTask FadeClearAsync(CancellationToken ct) => FadeAsync(0f, ct);
+        private int _fadeId;
 
-        /// <summary>Finishes when the alpha is reached; throws when cancelled.</summary>
-        private async UniTask FadeAsync(float alpha, CancellationToken ct)
+        public UniTask FadeFillAsync(CancellationToken ct) => WaitAsync(FadeAsync(1f), ct);
+        public UniTask FadeClearAsync(CancellationToken ct) => WaitAsync(FadeAsync(0f), ct);
+
+        /// <summary>Finishes when the fade does; throws when cancelled (the fade itself runs on).</summary>
+        private static async UniTask WaitAsync(UniTask fade, CancellationToken ct)
         {
+            while (!fade.IsCompleted) await UniTask.Yield(ct);
+        }
+
+        /// <summary>Tweens to the alpha over the duration; a newer fade takes over.</summary>
+        private async UniTask FadeAsync(float alpha)
+        {
+            var id = ++_fadeId;
             var from = _image.color.a;
             var start = Time.time;
             while (Time.time - start < _duration)
             {
                 SetAlpha(Mathf.Lerp(from, alpha, (Time.time - start) / _duration));
-                await UniTask.Yield(ct);
+                await UniTask.Yield();
+                if (id != _fadeId) return;
             }
 
             SetAlpha(alpha);
