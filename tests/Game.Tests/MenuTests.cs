@@ -3,7 +3,6 @@ using System.Linq;
 using Arbor;
 using Example;
 using MomottoCrash;
-using MornArbor;
 using MornScreenFade;
 using MornUGUI;
 using UnityEngine;

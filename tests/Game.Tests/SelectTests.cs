@@ -186,8 +186,11 @@ namespace Game.Tests
         public void J23_StepsPastTheLimitsAreRefused(Category category, float value, string key)
         {
             var fsm = OptionScene(out _);
-            if (category == Category.timing) Press(Action(fsm, 0, "_down"));
-            if (category == Category.timing) _save.TimingOffset = value;
+            if (category == Category.timing)
+            {
+                Press(Action(fsm, 0, "_down"));
+                _save.TimingOffset = value;
+            }
             else _save.HighSpeedRate = value;
 
             Press(Action(fsm, 0, key));
