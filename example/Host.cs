@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Arbor;
 using MomottoCrash;
+using MornBeat;
 using MornUtil;
 using UnityEngine;
 using VContainer;
@@ -56,6 +58,44 @@ namespace Example
             }
 
             return fsm;
+        }
+
+        /// <summary>
+        /// Builds the game scene: GameLifetimeScope, the objects it registers (blanks filled, notes at 10 units/s)
+        /// and its state machine GamePrepare → GameStart → GameUpdate, whose pause link goes to GamePauseInitial →
+        /// GamePauseCountDown → back to GameUpdate and whose exit link to an empty "End" state.
+        /// </summary>
+        public static ArborFSM GameScene(out GameObject root)
+        {
+            var fsm = Scene<GameLifetimeScope>(out root, typeof(GamePrepareState), typeof(GameStartState),
+                typeof(GameUpdateState), typeof(GamePauseInitialState), typeof(GamePauseCountDownState));
+            var s = fsm.states;
+            Link(s[0].behaviours[0], "_exitStateLink", s[1]);
+            Link(s[1].behaviours[0], "_nextState", s[2]);
+            Link(s[2].behaviours[0], "_exitStateLink", fsm.AddState("End"));
+            Link(s[2].behaviours[0], "_pauseStateLink", s[3]);
+            Link(s[3].behaviours[0], "_resumeStateLink", s[4]);
+            Link(s[4].behaviours[0], "_resumeStateLink", s[2]);
+            SceneBlanks.Fill(root);
+            Get<GameSettings>(root.GetComponent<GameLifetimeScope>(), "_gameSettings").DefaultNotesSpeed = 10;
+            return fsm;
+        }
+
+        /// <summary>
+        /// A song whose chart (every difficulty) is the given text and whose beat memo times tick i at i * step
+        /// seconds, for as many ticks as the chart has, on a clip as long as that.
+        /// </summary>
+        public static MusicMemo Song(string chart, float step = 0.125f)
+        {
+            var ticks = chart.Count(c => c is not (' ' or '\r' or '\n'));
+            var memo = ScriptableObject.CreateInstance<MornBeatMemoSo>();
+            Set(memo, "_clip", new AudioClip { length = ticks * step });
+            memo.OverrideTimingList(Enumerable.Range(0, ticks).Select(i => i * step).ToList());
+            var music = ScriptableObject.CreateInstance<MusicMemo>();
+            music.BeatMemo = memo;
+            music.EasyMusicScore = music.NormalMusicScore = music.HardMusicScore = new TextAsset(chart);
+            music.SaveKey = "song";
+            return music;
         }
 
         /// <summary>Connects a behaviour's serialized link (by field name) to a state.</summary>

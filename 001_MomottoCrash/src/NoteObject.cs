@@ -21,7 +21,7 @@ namespace MomottoCrash
         [SerializeField] private string _3dFrontLayer;
 
         private static readonly int _blurIntensity = Shader.PropertyToID("_BlurIntensity");
-        public CharacterType CharacterType { get; private set; }
+        public CharacterType CharacterType { get; set; }
 
         /// <summary>
         /// An empty or null name is ignored. Each state appends its first letter to the object

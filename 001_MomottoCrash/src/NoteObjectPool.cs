@@ -138,7 +138,9 @@ namespace MomottoCrash
                 _ => _catPrefab_seika
             };
 
-            return Rent(queue, prefab, _catParent);
+            var cat = Rent(queue, prefab, _catParent);
+            cat.CharacterType = characterType;
+            return cat;
         }
 
         /// <summary>
