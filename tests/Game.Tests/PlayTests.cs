@@ -1,45 +1,194 @@
 using System;
-using System.Linq;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Threading;
 using Arbor;
 using Example;
 using MomottoCrash;
-using MomottoCrash.Result;
+using MornBeat;
+using MornInput;
+using MornLocalize;
+using TMPro;
 using UniRx;
 using UnityEngine;
+using UnityEngine.Video;
 using Xunit;
 
 namespace Game.Tests
 {
     public class PlayTests
     {
-        // Ticks are 0.125 s apart: tick 8 is at 1 s.
-        private const string Chart = "00000000 10102000 30004000 10000000 E";
+        // Ticks are 0.125 s apart: tick 8 is at 1 s, tick 12 at 1.5 s.
+        private const string TwoNotes = "00000000 10001000 00000000 E";
 
-        private static ArborFSM Start(string chart, out GameLogic logic, bool auto = true)
+        private static MornInputSolver _input;
+        private static MornBeatPlayModule _beat;
+        private static GameObject _scene;
+
+        /// <summary>Boots, gives OPSH the chart as its song and builds the game scene; one frame run.</summary>
+        private static ArborFSM Play(string chart, out GameLogic logic, out GameLogicNotesHelper notes, bool auto = false,
+            Action<OnePlaySaveHolder, MusicMemo> setup = null)
         {
             Host.NewWorld();
             PlayerPrefs.SetInt("DebugAutoPlayMode", auto ? 1 : 0);
             var root = Host.BootRoot();
-            Host.Resolve<OnePlaySaveHolder>(root).SetMusic(Host.Song(chart));
-            var fsm = Host.GameScene(out var scene);
+            _input = Host.Get<MornInputSolver>(root, "_inputSolver");
+            _beat = Host.Resolve<MornBeatControllerMono>(root).PlayModule;
+            var holder = Host.Resolve<OnePlaySaveHolder>(root);
+            var music = Host.Song(chart);
+            holder.SetMusic(music);
+            var fsm = Host.GameScene(out _scene);
+            setup?.Invoke(holder, music);
             EngineLoop.Tick();
-            logic = Host.Get<GameLogic>(scene.GetComponent<GameLifetimeScope>(), "_gameLogic");
+            logic = Host.Get<GameLogic>(Scope, "_gameLogic");
+            notes = Host.Get<GameLogicNotesHelper>(Scope, "_notesHelper");
             return fsm;
+        }
+
+        private static GameLifetimeScope Scope => _scene.GetComponent<GameLifetimeScope>();
+
+        private static Func<int> Last(IObservable<int> values)
+        {
+            var last = 0;
+            values.Subscribe(x => last = x);
+            return () => last;
+        }
+
+        /// <summary>Runs frames until the song clock reaches t; the next frame judges at that clock.</summary>
+        private static void At(double t) => EngineLoop.TickUntil(() => _beat.MusicPlayingTime >= t, 1000);
+
+        private static void Tap(string action, bool release = true)
+        {
+            _input.GetAction(action).Press();
+            EngineLoop.Tick();
+            if (release) _input.GetAction(action).Release();
+        }
+
+        private static List<T> Field<T>(object o, string name) => Host.Get<List<T>>(o, name);
+
+        [Fact]
+        public void J8_PrepareTakesSongCharacterAndDifficultyFromTheHolder()
+        {
+            var fsm = Play("1E", out _, out var notes, setup: (holder, music) =>
+            {
+                holder.CurrentGameMode = GameMode.Story;
+                holder.SelectedCharacter = CharacterType.Hikaru;
+                holder.SelectedDifficulty = DifficultyType.Hard;
+                music.isDestroyMode = true;
+                music.HardMusicScore = new TextAsset("1 0 2 0 3 4 E");
+            });
+            var prepare = fsm.states[0].behaviours[0];
+            EngineLoop.TickUntil(() => fsm.currentState != fsm.states[0], 10);
+
+            var service = Host.Get<GameService>(Scope, "_gameService");
+            Assert.Equal((CharacterType.Daia, DifficultyType.Hard), (service.CurrentCharacter, service.Difficulty));
+            Assert.Equal(300, notes.MaxScore);
+            Assert.Equal(AudioDataLoadState.Loaded, service.BeatMemo.Clip.loadState);
+            var video = Host.Get<VideoPlayer>(prepare, "_videoPlayer");
+            Assert.True(video.isPrepared && video.isPlaying);
+            Assert.Same(fsm.states[1], fsm.currentState);
         }
 
         [Fact]
         public void J9_AutoPlayJudgesEveryNotePerfect()
         {
-            var fsm = Start(Chart, out var logic);
+            var fsm = Play("00000000 10102000 30004000 10000000 E", out var logic, out var notes, auto: true);
             var ended = false;
-            int combo = 0, score = 0;
             logic.OnGameEnd.Subscribe(_ => ended = true);
-            logic.OnComboChanged.Subscribe(x => combo = x);
-            logic.OnScoreChanged.Subscribe(x => score = x);
+            var (combo, score) = (Last(logic.OnComboChanged), Last(logic.OnScoreChanged));
+
             EngineLoop.TickUntil(() => ended, 600);
-            foreach (var e in Debug.Errors) Console.WriteLine(e); Console.WriteLine(fsm.currentState.name);
-            Assert.True(ended);
-            Assert.Equal((5, 500), (combo, score));
+
+            Assert.Equal("End", fsm.currentState.name);
+            Assert.Equal((5, 0, 0, 0), (notes.PerfectCount, notes.GoodCount, notes.BadCount, notes.MissCount));
+            Assert.Equal((5, notes.MaxScore), (combo(), score()));
+        }
+
+        [Theory]
+        [InlineData(0.97, TimingType.Perfect, 100, 5)]
+        [InlineData(0.93, TimingType.Good, 50, 0)]
+        [InlineData(1.06, TimingType.Good, 50, 0)]
+        [InlineData(0.87, TimingType.Bad, 0, 0)]
+        public void PressJudgesByTheOffsetBands(double pressAt, TimingType expected, int points, int gauge)
+        {
+            Play(TwoNotes, out var logic, out var notes);
+            var (combo, score, gaugeValue) = (Last(logic.OnComboChanged), Last(logic.OnScoreChanged), Last(logic.OnGaugeChanged));
+            At(0.8);
+            Tap("Press");
+            Assert.Equal(0, combo());
+
+            At(pressAt);
+            Tap("Press");
+
+            Assert.Equal(expected, Field<Notes>(notes, "_notesList")[0].Timing);
+            Assert.Equal((1, points, gauge), (combo(), score(), gaugeValue()));
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void WrongKeyOrPassedNoteIsAMissWithARemainSoul(bool kick)
+        {
+            Play(TwoNotes, out var logic, out var notes);
+            var combo = Last(logic.OnComboChanged);
+            At(0.99);
+            Tap("Press");
+            At(kick ? 1.48 : 1.63);
+            if (kick) Tap("Kick");
+            else EngineLoop.Tick();
+            Assert.Equal(kick ? 0 : 1, combo());
+
+            At(1.7);
+            Assert.Equal(0, combo());
+            Assert.Equal(TimingType.Miss, Field<Notes>(notes, "_notesList")[1].Timing);
+            Assert.Single(Field<NoteObject>(logic, "_remainSoulA"));
+            Assert.Empty(Field<NoteObject>(logic, "_remainSoulB"));
+        }
+
+        [Fact]
+        public void GaugeStaysWithinItsMax()
+        {
+            Play("00000000 10101010 E", out var logic, out _, auto: true,
+                setup: (_, _) => Host.Get<GameSettings>(Scope, "_gameSettings").GaugeMaxValue = 12);
+            var gauge = Last(logic.OnGaugeChanged);
+            At(1.3);
+            Assert.Equal(10, gauge());
+            At(1.8);
+            Assert.Equal(12, gauge());
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void CatHeldToItsEndIsPerfectLetGoEarlyIsAMiss(bool hold)
+        {
+            Play("00000000 30000400 00000000 E", out var logic, out var notes);
+            var (combo, score) = (Last(logic.OnComboChanged), Last(logic.OnScoreChanged));
+            At(0.98);
+            Tap("Press", release: false);
+            At(1.3);
+            if (!hold) _input.GetAction("Press").Release();
+            At(1.8);
+
+            var cat = Field<CatNotes>(notes, "_catNotesList")[0];
+            Assert.Equal(hold ? TimingType.Perfect : TimingType.Miss, cat.Timing);
+            Assert.Equal(hold ? (1, 100) : (0, 0), (combo(), score()));
+        }
+
+        [Fact]
+        public void NothingIsJudgedBeforeTheBeatStarts()
+        {
+            var fsm = Play("1000E", out var logic, out var notes);
+            Host.Link(fsm.states[0].behaviours[0], "_exitStateLink", null);
+            EngineLoop.Tick();
+            Tap("Press", release: false);
+
+            logic.UpdateLogic(CancellationToken.None);
+
+            Assert.Same(fsm.states[0], fsm.currentState);
+            Assert.Single(Field<Notes>(notes, "_checkNotesList"));
+            Assert.Equal(0, Last(logic.OnComboChanged)());
         }
     }
 }
