@@ -9,6 +9,7 @@ using MomottoCrash;
 using MornBeat;
 using MornInput;
 using MornLocalize;
+using MornSave;
 using TMPro;
 using UniRx;
 using UnityEngine;
@@ -25,6 +26,7 @@ namespace Game.Tests
         private static MornInputSolver _input;
         private static MornBeatPlayModule _beat;
         private static GameObject _scene;
+        private static RootLifetimeScope _root;
 
         /// <summary>Boots, gives OPSH the chart as its song and builds the game scene; one frame run.</summary>
         private static ArborFSM Play(string chart, out GameLogic logic, out GameLogicNotesHelper notes, bool auto = false,
@@ -32,7 +34,7 @@ namespace Game.Tests
         {
             Host.NewWorld();
             PlayerPrefs.SetInt("DebugAutoPlayMode", auto ? 1 : 0);
-            var root = Host.BootRoot();
+            var root = _root = Host.BootRoot();
             _input = Host.Get<MornInputSolver>(root, "_inputSolver");
             _beat = Host.Resolve<MornBeatControllerMono>(root).PlayModule;
             var holder = Host.Resolve<OnePlaySaveHolder>(root);
@@ -189,6 +191,70 @@ namespace Game.Tests
             Assert.Same(fsm.states[0], fsm.currentState);
             Assert.Single(Field<Notes>(notes, "_checkNotesList"));
             Assert.Equal(0, Last(logic.OnComboChanged)());
+        }
+            [Fact]
+        public void J10_StoryEventsShowSubtitlesChangeCharactersAndPauseNotes()
+        {
+            // Serif, then three DestroyChange ticks each followed by a cat; a press note inside P..R is not made.
+            var fsm = Play("00000000 S0300004 D0300004 D0300004 P0100000 R0100000 D000E", out var logic, out var notes,
+                auto: true, setup: (holder, music) =>
+                {
+                    holder.CurrentGameMode = GameMode.Story;
+                    var info = typeof(MusicMemo).GetNestedType("SerifInfo", BindingFlags.NonPublic);
+                    var serif = Activator.CreateInstance(info);
+                    info.GetField("Serif").SetValue(serif, new MornLocalizeString { StringType = MornLocalizeStringType.Localized, Key = "line" });
+                    info.GetField("Duration").SetValue(serif, 0.5f);
+                    Host.Get<IList>(music, "_serifs").Add(serif);
+                    new GameObject("UI").AddComponent<UIGameMain>().transform.SetParent(_scene.transform);
+                    SceneBlanks.Fill(_scene);
+                });
+            Host.Set(MornLocalizeGlobal.I, "_table", new TextAsset("key,jp,en\nline,こんにちは,hello"));
+            Host.Resolve<SaveManager>(_root).Current.Language = "en";
+            var subtitle = Host.Get<TMP_Text>(_scene.GetComponentInChildren<UIGameMain>(), "_subtitle");
+            var service = Host.Get<GameService>(Scope, "_gameService");
+            var changes = new List<CharacterType>();
+            service.OnCharacterChanged.Subscribe(changes.Add);
+
+            At(1.05);
+            Assert.Equal("hello", subtitle.text);
+            At(7.0);
+
+            Assert.Equal("End", fsm.currentState.name);
+            Assert.Equal(string.Empty, subtitle.text);
+            Assert.Equal(new[] { CharacterType.Hikaru, CharacterType.Seika, CharacterType.Daia }, changes);
+            Assert.Equal((4, 4), (notes.MaxScore / 100, notes.PerfectCount));
+            // Each cat went back to the queue of its own character.
+            var pool = Host.Get<NoteObjectPool>(Scope, "_noteObjectPool");
+            foreach (var queue in new[] { "_catPoolDaiaQueue", "_catPoolHikaruQueue", "_catPoolSeikaQueue" })
+                Assert.Equal(3, Host.Get<Queue<NoteObject>>(pool, queue).Count);
+        }
+
+        [Fact]
+        public void J11_PauseStopsTheBeatAndCountsDownToResume()
+        {
+            var fsm = Play("00000000 10101010 10101010 E", out var logic, out var notes, auto: true);
+            var combo = Last(logic.OnComboChanged);
+            At(1.3);
+            Tap("Pause");
+            Assert.Same(fsm.states[3], fsm.currentState);
+            var (clock, before) = (_beat.MusicPlayingTime, combo());
+            for (var i = 0; i < 120; i++) EngineLoop.Tick();
+            Assert.Equal((clock, before), (_beat.MusicPlayingTime, combo()));
+
+            Tap("Pause");
+            var text = Host.Get<TMP_Text>(fsm.states[4].behaviours[0], "_countDownText");
+            var shown = new List<string>();
+            EngineLoop.TickUntil(() =>
+            {
+                if (shown.Count == 0 || shown[^1] != text.text) shown.Add(text.text);
+                return fsm.currentState == fsm.states[2];
+            }, 400);
+            Assert.Equal(new[] { "3", "2", "1", null }, shown);
+            Assert.InRange(_beat.MusicPlayingTime, clock, clock + 0.02);
+
+            At(3.2);
+            Assert.Equal("End", fsm.currentState.name);
+            Assert.Equal((8, 8), (notes.PerfectCount, combo()));
         }
     }
 }
