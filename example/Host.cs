@@ -94,7 +94,7 @@ namespace Example
             var music = ScriptableObject.CreateInstance<MusicMemo>();
             music.BeatMemo = memo;
             music.EasyMusicScore = music.NormalMusicScore = music.HardMusicScore = new TextAsset(chart);
-            music.SaveKey = "song";
+            music.name = music.SaveKey = "song";
             return music;
         }
 

@@ -26,15 +26,15 @@ namespace Game.Tests
         private static MornInputSolver _input;
         private static MornBeatPlayModule _beat;
         private static GameObject _scene;
-        private static RootLifetimeScope _root;
+        internal static RootLifetimeScope Root;
 
         /// <summary>Boots, gives OPSH the chart as its song and builds the game scene; one frame run.</summary>
-        private static ArborFSM Play(string chart, out GameLogic logic, out GameLogicNotesHelper notes, bool auto = false,
+        internal static ArborFSM Play(string chart, out GameLogic logic, out GameLogicNotesHelper notes, bool auto = false,
             Action<OnePlaySaveHolder, MusicMemo> setup = null)
         {
             Host.NewWorld();
             PlayerPrefs.SetInt("DebugAutoPlayMode", auto ? 1 : 0);
-            var root = _root = Host.BootRoot();
+            var root = Root = Host.BootRoot();
             _input = Host.Get<MornInputSolver>(root, "_inputSolver");
             _beat = Host.Resolve<MornBeatControllerMono>(root).PlayModule;
             var holder = Host.Resolve<OnePlaySaveHolder>(root);
@@ -48,7 +48,7 @@ namespace Game.Tests
             return fsm;
         }
 
-        private static GameLifetimeScope Scope => _scene.GetComponent<GameLifetimeScope>();
+        internal static GameLifetimeScope Scope => _scene.GetComponent<GameLifetimeScope>();
 
         private static Func<int> Last(IObservable<int> values)
         {
@@ -58,9 +58,9 @@ namespace Game.Tests
         }
 
         /// <summary>Runs frames until the song clock reaches t; the next frame judges at that clock.</summary>
-        private static void At(double t) => EngineLoop.TickUntil(() => _beat.MusicPlayingTime >= t, 1000);
+        internal static void At(double t) => EngineLoop.TickUntil(() => _beat.MusicPlayingTime >= t, 1000);
 
-        private static void Tap(string action, bool release = true)
+        internal static void Tap(string action, bool release = true)
         {
             _input.GetAction(action).Press();
             EngineLoop.Tick();
@@ -209,7 +209,7 @@ namespace Game.Tests
                     SceneBlanks.Fill(_scene);
                 });
             Host.Set(MornLocalizeGlobal.I, "_table", new TextAsset("key,jp,en\nline,こんにちは,hello"));
-            Host.Resolve<SaveManager>(_root).Current.Language = "en";
+            Host.Resolve<SaveManager>(Root).Current.Language = "en";
             var subtitle = Host.Get<TMP_Text>(_scene.GetComponentInChildren<UIGameMain>(), "_subtitle");
             var service = Host.Get<GameService>(Scope, "_gameService");
             var changes = new List<CharacterType>();
