@@ -10,7 +10,8 @@ using UnityEngine.SceneManagement;
 
 // The start: boots the root scope as the engine would, runs the boot state machine, then plays the chart
 // given on the command line under the game's own auto-play switch and prints the result.
-if (args.Length < 1 || !File.Exists(args[0]))
+var difficulties = new[] { "easy", "normal", "hard" };
+if (args.Length < 1 || !File.Exists(args[0]) || args.Length > 1 && Array.IndexOf(difficulties, args[1].ToLowerInvariant()) < 0)
 {
     Console.Error.WriteLine("usage: dotnet run --project example -- <chart file> [easy|normal|hard]");
     return 1;
@@ -35,7 +36,7 @@ Console.WriteLine($"boot: {fsm.currentState.name}, language {save.Current.Langua
 SceneManager.LoadScene("Game");
 var holder = Host.Resolve<OnePlaySaveHolder>(root);
 holder.SetMusic(Host.Song(File.ReadAllText(args[0])));
-holder.SelectedDifficulty = args.Length > 1 ? Enum.Parse<DifficultyType>(args[1], true) : DifficultyType.Normal;
+if (args.Length > 1) holder.SelectedDifficulty = Enum.Parse<DifficultyType>(args[1], true);
 var game = Host.GameScene(out var gameRoot);
 EngineLoop.Tick();
 var ended = false;
