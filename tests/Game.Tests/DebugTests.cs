@@ -62,19 +62,21 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J40_AutoPlayToggleWritesPlayerPrefs()
+        public void J40_GameEntriesToggleAutoPlayAndSkipTheSong()
         {
-            // The game-skip entry (ends the song) needs a prepared game scene and is not tested here.
-            Host.NewWorld();
-            var ui = Host.Get<MornDebugUI>(Host.BootRoot(), "_mornDebugUI");
-            Host.Scene<GameLifetimeScope>(out var scene, typeof(GameUpdateState));
-            SceneBlanks.Fill(scene);
-            EngineLoop.Tick();
+            var fsm = PlayTests.Play(PlayTests.TwoNotes, out _, out _);
+            var ui = Host.Get<MornDebugUI>(PlayTests.Root, "_mornDebugUI");
+            EngineLoop.TickUntil(() => fsm.currentState == fsm.states[2], 60);
             Assert.Contains("チート/オートプレイ", MornDebugCore.Entries);
 
             GUILayout.SetToggle("オートプレイ", true);
             Draw(ui);
             Assert.Equal(1, PlayerPrefs.GetInt("DebugAutoPlayMode"));
+
+            GUILayout.Click("SKIP");
+            Draw(ui);
+            EngineLoop.Tick();
+            Assert.Equal("End", fsm.currentState.name);
         }
 
         [Fact]

@@ -21,7 +21,7 @@ namespace Game.Tests
     public class PlayTests
     {
         // Ticks are 0.125 s apart: tick 8 is at 1 s, tick 12 at 1.5 s.
-        private const string TwoNotes = "00000000 10001000 00000000 E";
+        internal const string TwoNotes = "00000000 10001000 00000000 E";
 
         private static MornInputSolver _input;
         private static MornBeatPlayModule _beat;
