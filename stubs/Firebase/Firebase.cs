@@ -83,19 +83,17 @@ namespace Firebase.Database
             return Task.CompletedTask;
         }
 
-        /// <summary>Runs the function at once on the stored value and stores the result unless it aborts.</summary>
-        public Task<DataSnapshot> RunTransaction(Func<MutableData, TransactionResult> transaction)
+        /// <summary>Runs the function at once on the stored value and stores the result.</summary>
+        public Task RunTransaction(Func<MutableData, TransactionResult> transaction)
         {
             try
             {
-                var data = new MutableData(Key, GetValue());
-                var result = transaction(data);
-                if (result != null && result.IsSuccess) Set(result.Data.Value);
-                return Task.FromResult(new DataSnapshot(Key, GetValue()));
+                Set(transaction(new MutableData(GetValue())).Data.Value);
+                return Task.CompletedTask;
             }
             catch (Exception e)
             {
-                return Task.FromException<DataSnapshot>(e);
+                return Task.FromException(e);
             }
         }
 
@@ -173,41 +171,23 @@ namespace Firebase.Database
 
     public sealed class MutableData
     {
-        internal MutableData(string key, object value)
+        internal MutableData(object value)
         {
-            Key = key;
             Value = value;
         }
 
-        public string Key { get; }
         public object Value { get; set; }
     }
 
     public sealed class TransactionResult
     {
-        private TransactionResult(bool isSuccess, MutableData data)
+        private TransactionResult(MutableData data)
         {
-            IsSuccess = isSuccess;
             Data = data;
         }
 
-        internal bool IsSuccess { get; }
         internal MutableData Data { get; }
 
-        public static TransactionResult Success(MutableData resultData) => new(true, resultData);
-        public static TransactionResult Abort() => new(false, null);
-    }
-
-    public sealed class DataSnapshot
-    {
-        internal DataSnapshot(string key, object value)
-        {
-            Key = key;
-            Value = value;
-        }
-
-        public string Key { get; }
-        public object Value { get; }
-        public bool Exists => Value != null;
+        public static TransactionResult Success(MutableData resultData) => new(resultData);
     }
 }
