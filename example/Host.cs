@@ -40,7 +40,8 @@ namespace Example
 
         /// <summary>
         /// Builds a scene: its scope (a plain MornLifetimeScope unless one is given) and a state machine
-        /// holding the given behaviours, the first one as the start state. Fill runs before the first frame.
+        /// holding the given behaviours, the first one as the start state. The caller fills the blanks
+        /// (SceneBlanks.Fill) before the first frame.
         /// </summary>
         public static ArborFSM Scene(out GameObject root, params Type[] states) =>
             Scene<MornLifetimeScope>(out root, states);

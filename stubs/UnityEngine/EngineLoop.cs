@@ -90,10 +90,13 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Ticks until the condition holds, at most maxFrames frames; true when it held.</summary>
+        /// <summary>
+        /// Ticks until the condition holds, at most maxFrames frames, and no further once the application quit;
+        /// true when it held.
+        /// </summary>
         public static bool TickUntil(Func<bool> condition, int maxFrames = 100000, float deltaTime = 1f / 60)
         {
-            for (var i = 0; i < maxFrames; i++)
+            for (var i = 0; i < maxFrames && !Application.QuitRequested; i++)
             {
                 if (condition()) return true;
                 Tick(deltaTime);
