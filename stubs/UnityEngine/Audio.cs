@@ -54,7 +54,7 @@ namespace UnityEngine
         private double _scheduledStart = -1;
 
         /// <summary>One-shots played so far, with their volume (stand-in only).</summary>
-        public readonly List<(AudioClip clip, float volume)> OneShots = new();
+        public List<(AudioClip clip, float volume)> OneShots { get; private set; } = new();
 
         static AudioSource()
         {
@@ -67,6 +67,14 @@ namespace UnityEngine
 
         public AudioSource()
         {
+            _all.Add(this);
+        }
+
+        /// <summary>A copy made by Instantiate plays on its own.</summary>
+        internal override void ResetRuntimeState()
+        {
+            base.ResetRuntimeState();
+            OneShots = new List<(AudioClip clip, float volume)>();
             _all.Add(this);
         }
 

@@ -33,6 +33,13 @@ namespace UnityEngine.Video
             _all.Add(this);
         }
 
+        /// <summary>A copy made by Instantiate plays on its own.</summary>
+        internal override void ResetRuntimeState()
+        {
+            base.ResetRuntimeState();
+            _all.Add(this);
+        }
+
         public delegate void EventHandler(VideoPlayer source);
 
         public event EventHandler prepareCompleted;
