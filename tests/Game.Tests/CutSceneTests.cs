@@ -34,11 +34,11 @@ namespace Game.Tests
             var root = Host.BootRoot();
             Host.Resolve<SaveManager>(root).Current.Language = "en";
             var fsm = Host.Scene<CutSceneLifetimeScope>(out var scene);
-            var controller = Child<CutSceneController>(scene, "Controller");
+            var controller = TestScene.Child<CutSceneController>(scene, "Controller");
             Host.Set(scene.GetComponent<CutSceneLifetimeScope>(), "_Controller", controller);
-            var video = Host.Set(controller, "_videoPlayer", Child<VideoPlayer>(scene, "Video"));
-            Host.Set<TMP_Text>(controller, "_frameText", Child<TextMeshProUGUI>(scene, "Frame"));
-            Host.Set<TMP_Text>(controller, "_subtitleText", Child<TextMeshProUGUI>(scene, "Subtitle"));
+            var video = Host.Set(controller, "_videoPlayer", TestScene.Child<VideoPlayer>(scene, "Video"));
+            Host.Set<TMP_Text>(controller, "_frameText", TestScene.Child<TextMeshProUGUI>(scene, "Frame"));
+            Host.Set<TMP_Text>(controller, "_subtitleText", TestScene.Child<TextMeshProUGUI>(scene, "Subtitle"));
             return (root, fsm, controller, video);
         }
 
@@ -51,13 +51,6 @@ namespace Game.Tests
             Host.Set(info, "_textKeys", texts.ToList());
             Host.Set(info, "_readSaveFlag", new MornSaveFlag($"Read{name}"));
             return info;
-        }
-
-        private static T Child<T>(GameObject scene, string name) where T : Component
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(scene.transform);
-            return go.AddComponent<T>();
         }
 
         private static T Add<T>(ArborFSM fsm) where T : StateBehaviour => fsm.gameObject.AddComponent<T>();
@@ -156,9 +149,9 @@ namespace Game.Tests
             var root = Host.BootRoot();
             var fsm = Host.Scene<StoryLifetimeScope>(out var scene);
             var scope = scene.GetComponent<StoryLifetimeScope>();
-            var video = Host.Set(scope, "_videoPlayer", Child<VideoPlayer>(scene, "Video"));
-            var image = Host.Set(scope, "_videoImage", Child<RawImage>(scene, "Image"));
-            var text = Host.Set(scope, "_text", Child<TextMeshProUGUI>(scene, "Text"));
+            var video = Host.Set(scope, "_videoPlayer", TestScene.Child<VideoPlayer>(scene, "Video"));
+            var image = Host.Set(scope, "_videoImage", TestScene.Child<RawImage>(scene, "Image"));
+            var text = Host.Set(scope, "_text", TestScene.Child<TextMeshProUGUI>(scene, "Text"));
             var cut = Add<StoryCutStartState>(fsm);
             var setText = Add<StorySetTextState>(fsm);
             var skip = Add<StorySkipState>(fsm);

@@ -65,7 +65,7 @@ namespace Game.Tests
             var boss = NewStep(m.Scene, MapStepType.Other, steps);
             foreach (var c in new[] { CharacterType.Seika, CharacterType.Hikaru, CharacterType.Daia })
             {
-                m.Chara[c] = Child<MapCharaMono>(m.Scene, c.ToString());
+                m.Chara[c] = TestScene.Child<MapCharaMono>(m.Scene, c.ToString());
                 Host.Set(m.Chara[c], "_charaType", c);
                 var type = c switch { CharacterType.Seika => MapStepType.Seika, CharacterType.Hikaru => MapStepType.Hikaru, _ => MapStepType.Daia };
                 m.Steps[c] = Enumerable.Range(0, steps).Select(i => NewStep(m.Scene, type, i)).Append(boss).ToList();
@@ -75,15 +75,15 @@ namespace Game.Tests
             (m.S.SeikaSteps, m.S.HikaruSteps, m.S.DaiaSteps, m.S.BossStep) =
                 (m.Steps[CharacterType.Seika], m.Steps[CharacterType.Hikaru], m.Steps[CharacterType.Daia], boss);
             m.S.MenuScene = new MornSceneType("Menu");
-            m.S.Camera = m.Normal = Child<CinemachineCamera>(m.Scene, "Normal");
-            m.Focus = Child<CinemachineCamera>(m.Scene, "Focus");
-            m.S.Frame = Child<MapFrameUI>(m.Scene, "Frame");
-            m.FrameText = Host.Set<TMP_Text>(m.S.Frame, "_text", Child<TextMeshProUGUI>(m.Scene, "FrameText"));
+            m.S.Camera = m.Normal = TestScene.Child<CinemachineCamera>(m.Scene, "Normal");
+            m.Focus = TestScene.Child<CinemachineCamera>(m.Scene, "Focus");
+            m.S.Frame = TestScene.Child<MapFrameUI>(m.Scene, "Frame");
+            m.FrameText = Host.Set<TMP_Text>(m.S.Frame, "_text", TestScene.Child<TextMeshProUGUI>(m.Scene, "FrameText"));
             m.S.TutorialDaia1 = new MornLocalizeString { StringType = MornLocalizeStringType.Localized, Key = "DaiaQ" };
             m.S.TutorialDaia2 = new MornLocalizeString { StringType = MornLocalizeStringType.Localized, Key = "DaiaA" };
-            var ui = Child<MapTutorialUI>(m.Scene, "Tutorial");
-            m.TutorialText = Host.Set<TMP_Text>(ui, "_text", Child<TextMeshProUGUI>(m.Scene, "TutorialText"));
-            Child<MapCharaStand>(m.Scene, "Stand");
+            var ui = TestScene.Child<MapTutorialUI>(m.Scene, "Tutorial");
+            m.TutorialText = Host.Set<TMP_Text>(ui, "_text", TestScene.Child<TextMeshProUGUI>(m.Scene, "TutorialText"));
+            TestScene.Child<MapCharaStand>(m.Scene, "Stand");
             return m;
         }
 
@@ -110,7 +110,7 @@ namespace Game.Tests
 
         private static MapStepMono NewStep(GameObject scene, MapStepType type, int index)
         {
-            var step = Child<MapStepMono>(scene, $"{type}{index}");
+            var step = TestScene.Child<MapStepMono>(scene, $"{type}{index}");
             step.transform.position = new Vector3((int)type, index, 0);
             Host.Set(step, "_stepType", type);
             Host.Set(step, "_index", index);
@@ -125,13 +125,6 @@ namespace Game.Tests
             Host.Set(info, "_readSaveFlag", new MornSaveFlag($"Read{type}{index}"));
             Host.Set(step, "_cutSceneEndInfo", ScriptableObject.CreateInstance<CutSceneInfo>());
             return step;
-        }
-
-        private static T Child<T>(GameObject scene, string name) where T : Component
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(scene.transform);
-            return go.AddComponent<T>();
         }
 
         [Theory]

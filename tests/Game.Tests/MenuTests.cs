@@ -125,9 +125,9 @@ namespace Game.Tests
         {
             var (fsm, holder) = MainMenu(0);
 
-            Press(Action(fsm, "_down"));
-            Press(Action(fsm, "_down"));
-            Press(MornUGUIGlobal.I.InputSubmit);
+            TestScene.Press(Action(fsm, "_down"));
+            TestScene.Press(Action(fsm, "_down"));
+            TestScene.Press(MornUGUIGlobal.I.InputSubmit);
 
             Assert.Equal("Panel", fsm.currentState.name);
             Assert.Equal(2, holder.LatestSelectMainmenuIndex);
@@ -140,8 +140,8 @@ namespace Game.Tests
         {
             var (fsm, holder) = MainMenu(restored);
 
-            Press(Action(fsm, key));
-            Press(MornUGUIGlobal.I.InputSubmit);
+            TestScene.Press(Action(fsm, key));
+            TestScene.Press(MornUGUIGlobal.I.InputSubmit);
 
             Assert.Equal(expected, fsm.currentState.name);
             Assert.Equal(restored, holder.LatestSelectMainmenuIndex);
@@ -205,13 +205,5 @@ namespace Game.Tests
 
         private static InputAction Action(ArborFSM fsm, string field) =>
             Host.Get<InputActionReference>(fsm.states[0].behaviours[0], field).action;
-
-        /// <summary>Presses for one frame and lets go.</summary>
-        private static void Press(InputAction action)
-        {
-            action.Press();
-            EngineLoop.Tick();
-            action.Release();
-        }
     }
 }

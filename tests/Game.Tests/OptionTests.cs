@@ -42,12 +42,12 @@ namespace Game.Tests
                 OptionItem.optionCategory.volumeBGM, OptionItem.optionCategory.language,
             }.Select(c =>
             {
-                var item = Add<OptionItem>(_scene, c.ToString());
+                var item = TestScene.Child<OptionItem>(_scene, c.ToString());
                 Host.Set(item, "_category", c);
                 Host.Set(item, "_textValue", item.gameObject.AddComponent<TextMeshProUGUI>());
                 return item;
             }).ToArray();
-            Host.Set(Add<OptionController>(_scene, "Rows"), "_items", items);
+            Host.Set(TestScene.Child<OptionController>(_scene, "Rows"), "_items", items);
             SceneBlanks.Fill(_scene);
             EngineLoop.Tick();
 
@@ -66,7 +66,7 @@ namespace Game.Tests
             Assert.Equal((false, new Vector2Int(1600, 900), 0.7f, "en"),
                 (stored.FullScreen, stored.Resolution, stored.LoadVolume(db.Bgm), stored.Language));
 
-            Tap(MornUGUIGlobal.I.InputCancel);
+            TestScene.Press(MornUGUIGlobal.I.InputCancel);
             Assert.Same(fsm.states[1], fsm.currentState);
             var sent = (IDictionary<string, object>)FirebaseDatabase.DefaultInstance.RootReference
                 .Child($"users/{_save.Current.FirebaseUserId}/option").GetValue();
@@ -79,7 +79,7 @@ namespace Game.Tests
         public void J25_KeyGuideTextsFollowTheScheme()
         {
             var fsm = Menu(typeof(OptionButtonState));
-            var page = Add<Transform>(_scene, "ButtonPage").gameObject;
+            var page = TestScene.Child<Transform>(_scene, "ButtonPage").gameObject;
             page.SetActive(false);
             Host.Set(fsm.states[0].behaviours[0], "_optionButtonSettingObject", page);
             var setting = ScriptableObject.CreateInstance<KeyGuideSettings>();
@@ -90,7 +90,7 @@ namespace Game.Tests
             Host.Set(guide, "_settings", new[] { setting, setting });
             var guideText = Host.Set(guide, "_text", page.AddComponent<TextMeshProUGUI>());
             var changer = page.AddComponent<MenuKeyGuideTextChanger>();
-            var menuText = Host.Set(changer, "_text", Add<TextMeshProUGUI>(page, "MenuText"));
+            var menuText = Host.Set(changer, "_text", TestScene.Child<TextMeshProUGUI>(page, "MenuText"));
             menuText.text = "SUBMIT ok";
             Host.Set(changer, "_guide", new[]
             {
@@ -116,8 +116,8 @@ namespace Game.Tests
             object[] pages = licence
                 ? Host.Set(state, "_licenseText", new[] { "a", "b", "c" })
                 : Host.Set(state, "_creditSprites", new[] { new Sprite(), new Sprite(), new Sprite() });
-            var count = Host.Set(state, "_pageCount", Add<TextMeshProUGUI>(_scene, "Count"));
-            if (licence) Host.Set(state, "_text", Add<TextMeshProUGUI>(_scene, "Text"));
+            var count = Host.Set(state, "_pageCount", TestScene.Child<TextMeshProUGUI>(_scene, "Count"));
+            if (licence) Host.Set(state, "_text", TestScene.Child<TextMeshProUGUI>(_scene, "Text"));
             SceneBlanks.Fill(_scene);
             object Shown() => licence ? Host.Get<TextMeshProUGUI>(state, "_text").text : Host.Get<Image>(state, "_credit").sprite;
             EngineLoop.Tick();
@@ -149,17 +149,17 @@ namespace Game.Tests
             var items = Enum.GetValues<OptionOtherItem.optionOtherCategory>()
                 .Select(c =>
                 {
-                    var item = Add<OptionOtherItem>(_scene, c.ToString());
+                    var item = TestScene.Child<OptionOtherItem>(_scene, c.ToString());
                     Host.Set(item, "_category", c);
                     return item;
                 }).ToArray();
-            var controller = Add<OptionOtherController>(_scene, "Items");
+            var controller = TestScene.Child<OptionOtherController>(_scene, "Items");
             Host.Set(controller, "_items", items);
             SceneBlanks.Fill(_scene);
             EngineLoop.Tick();
 
             Tap(state, "_down", downs);
-            Tap(MornUGUIGlobal.I.InputSubmit);
+            TestScene.Press(MornUGUIGlobal.I.InputSubmit);
             Assert.Equal((expected, url, url != null), (fsm.currentState.name, Application.LastOpenedUrl, controller.gameObject.activeSelf));
         }
 
@@ -172,9 +172,9 @@ namespace Game.Tests
             var state = fsm.states[0].behaviours[0];
 
             Tap(state, "_right");
-            for (var i = 0; i < 9; i++) Tap(MornUGUIGlobal.I.InputSubmit);
+            for (var i = 0; i < 9; i++) TestScene.Press(MornUGUIGlobal.I.InputSubmit);
             Assert.Equal(("1", 1), (Host.Get<TextMeshProUGUI>(state, "_countDown").text, _save.Current.ScoreList.Count));
-            Tap(MornUGUIGlobal.I.InputSubmit);
+            TestScene.Press(MornUGUIGlobal.I.InputSubmit);
 
             Assert.Equal("Deleted", fsm.currentState.name);
             Assert.True(SaveManagerUtil.TryLoad(out var stored));
@@ -192,12 +192,12 @@ namespace Game.Tests
             var state = fsm.states[0].behaviours[0];
 
             Tap(state, "_right");
-            Tap(MornUGUIGlobal.I.InputSubmit);
-            if (cancel) Tap(MornUGUIGlobal.I.InputCancel);
+            TestScene.Press(MornUGUIGlobal.I.InputSubmit);
+            if (cancel) TestScene.Press(MornUGUIGlobal.I.InputCancel);
             else
             {
                 Tap(state, "_left");
-                Tap(MornUGUIGlobal.I.InputSubmit);
+                TestScene.Press(MornUGUIGlobal.I.InputSubmit);
             }
 
             Assert.Equal(("Previous", false, 1), (fsm.currentState.name, Host.Get<GameObject>(state, "_window").activeSelf,
@@ -211,8 +211,8 @@ namespace Game.Tests
             Host.Link(state, "_previous", fsm.AddState("Previous"));
             Host.Link(state, "_delete", fsm.AddState("Deleted"));
             Host.Set(state, "_category", category);
-            Host.Set(state, "_yesButton", new[] { Add<Transform>(_scene, "Yes").gameObject, Add<Transform>(_scene, "YesOff").gameObject });
-            Host.Set(state, "_noButton", new[] { Add<Transform>(_scene, "No").gameObject, Add<Transform>(_scene, "NoOff").gameObject });
+            Host.Set(state, "_yesButton", new[] { TestScene.Child<Transform>(_scene, "Yes").gameObject, TestScene.Child<Transform>(_scene, "YesOff").gameObject });
+            Host.Set(state, "_noButton", new[] { TestScene.Child<Transform>(_scene, "No").gameObject, TestScene.Child<Transform>(_scene, "NoOff").gameObject });
             _save.Current.ScoreList.Add(new SaveMusicResult { MusicName = "song" });
             _save.Current.RegisterFlag(new MornSaveFlag("OP"));
             _save.Current.MapData.ClearStep(MapStepType.Daia, 0);
@@ -229,23 +229,9 @@ namespace Game.Tests
             return Host.Scene(out _scene, states);
         }
 
-        private static T Add<T>(GameObject parent, string name) where T : Component
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform);
-            return go.GetComponent<T>() ?? go.AddComponent<T>();
-        }
-
-        private static void Tap(InputAction action)
-        {
-            action.Press();
-            EngineLoop.Tick();
-            action.Release();
-        }
-
         private static void Tap(object behaviour, string field, int times = 1)
         {
-            for (var i = 0; i < times; i++) Tap(Host.Get<InputActionReference>(behaviour, field).action);
+            for (var i = 0; i < times; i++) TestScene.Press(Host.Get<InputActionReference>(behaviour, field).action);
         }
     }
 }

@@ -234,16 +234,16 @@ namespace Game.Tests
             Host.Link(retry, "_backToMap", fsm.AddState("Map"));
             Host.Set(count, "_resultType", ResultType.Score);
             Host.Set(count, "_duration", 0.5f);
-            var digits = Child<ImageText>(scene);
+            var digits = TestScene.Child<ImageText>(scene);
             Host.Set(digits, "_sprites", Sprites(10));
-            Host.Set(digits, "_images", new[] { Child<Image>(scene), Child<Image>(scene), Child<Image>(scene) });
+            Host.Set(digits, "_images", new[] { TestScene.Child<Image>(scene), TestScene.Child<Image>(scene), TestScene.Child<Image>(scene) });
             Host.Set(count, "_imageText", digits);
             Own<TextMeshProUGUI>(init, "_musicName", scene);
             Own<SpriteRenderer>(face, "_faceRenderer", scene);
             foreach (var f in new[] { "_selectRetry", "_selectBackToMap" }) Own<Image>(retry, f, scene);
             foreach (var f in new[] { "_voiceSource", "_seSource" }) Own<AudioSource>(select, f, scene);
 
-            var info = Child<ResultInfoSettingController>(scene);
+            var info = TestScene.Child<ResultInfoSettingController>(scene);
             foreach (var f in new[] { "_gaugeResultImage", "_fullComboImage", "_musicRankFrontImage" }) Own<Image>(info, f, scene);
             foreach (var f in new[] { "_musicLevelText", "_characterCommentText" }) Own<TextMeshProUGUI>(info, f, scene);
             Own<SpriteRenderer>(info, "_backLeftGroundImage", scene);
@@ -253,9 +253,9 @@ namespace Game.Tests
             Host.Set(info, "_clearCommentSprites", Sprites(3));
             Host.Set(info, "_backLeftGroundSprites", Sprites(3));
             Host.Set(select, "_resultInfo", info);
-            Own<Slider>(Child<ResultTensionGaugeController>(scene), "_gauge", scene).maxValue = 100;
-            Own<TextMeshProUGUI>(Child<ResultDifficultyText>(scene), "_text", scene);
-            Own<TextMeshProUGUI>(Child<ResultShowUpdateScore>(scene), "_updateText", scene).text = "old";
+            Own<Slider>(TestScene.Child<ResultTensionGaugeController>(scene), "_gauge", scene).maxValue = 100;
+            Own<TextMeshProUGUI>(TestScene.Child<ResultDifficultyText>(scene), "_text", scene);
+            Own<TextMeshProUGUI>(TestScene.Child<ResultShowUpdateScore>(scene), "_updateText", scene).text = "old";
             SceneBlanks.Fill(scene);
             return new Screen(fsm, scene, info, digits, face, select, retry, voice);
         }
@@ -344,7 +344,7 @@ namespace Game.Tests
             var fsm = Host.Scene(out var scene, typeof(CharacterAffinityState));
             var state = fsm.states[0].behaviours[0];
             Host.Link(state, "_next", fsm.AddState("Done"));
-            var controller = Host.Set(state, "_affinityController", Child<CharacterAffinityController>(scene));
+            var controller = Host.Set(state, "_affinityController", TestScene.Child<CharacterAffinityController>(scene));
             var config = Host.Set(controller, "_levelConfig", ScriptableObject.CreateInstance<CharacterAffinityLevelConfig>());
             Host.Set(config, "_maxLevel", 3);
             Host.Set(config, "_maxMidLevel", 3);
@@ -353,10 +353,10 @@ namespace Game.Tests
             var points = ScriptableObject.CreateInstance<CharacterAffinityPointConfig>();
             Host.Set(points, "_defaultGetPanelPeaceCount", 2);
             Host.Set(controller, "_characterAffinityPointConfig", points);
-            Host.Set(controller, "_goalParticles", Enumerable.Range(0, 3).Select(_ => Child<ParticleSystem>(scene)).ToArray());
+            Host.Set(controller, "_goalParticles", Enumerable.Range(0, 3).Select(_ => TestScene.Child<ParticleSystem>(scene)).ToArray());
             Host.Set(controller, "_midLevelUIs", Enumerable.Range(0, 2).Select(_ => new CharacterAffinityController.MidLevelUI
             {
-                midLevelFlag = Child<Image>(scene), midLevelCell = Child<Image>(scene), glowFilter = Child<GlowFilter>(scene),
+                midLevelFlag = TestScene.Child<Image>(scene), midLevelCell = TestScene.Child<Image>(scene), glowFilter = TestScene.Child<GlowFilter>(scene),
             }).ToArray());
             Own<TextMeshProUGUI>(controller, "_levelText", scene);
             Own<Slider>(controller, "_affinitySlider", scene);
@@ -403,15 +403,8 @@ namespace Game.Tests
 
         private static Sprite[] Sprites(int count) => Enumerable.Range(0, count).Select(i => new Sprite { name = $"s{i}" }).ToArray();
 
-        private static T Child<T>(GameObject scene) where T : Component
-        {
-            var go = new GameObject(typeof(T).Name);
-            go.transform.SetParent(scene.transform);
-            return go.AddComponent<T>();
-        }
-
         /// <summary>Gives the field its own new component, where Fill would share the scene's first one.</summary>
         private static T Own<T>(object target, string field, GameObject scene) where T : Component =>
-            Host.Set(target, field, Child<T>(scene));
+            Host.Set(target, field, TestScene.Child<T>(scene));
     }
 }

@@ -28,12 +28,12 @@ namespace Game.Tests
         {
             var (fsm, controller) = CharacterScene(canSelectHikaru: true);
 
-            Press(Action(fsm, 0, "_right"));
+            TestScene.Press(Action(fsm, 0, "_right"));
             Assert.Equal(CharacterType.Hikaru, _holder.SelectedCharacter);
             Assert.Same(Host.Get<Transform>(controller, "_front"), Host.Get<MenuChara>(controller, "_hikaru").transform.parent);
             Assert.Same(Voice("_voiceConfigHikaru").Introduce[0], Source("_voiceSource").clip);
 
-            Press(MornUGUIGlobal.I.InputSubmit);
+            TestScene.Press(MornUGUIGlobal.I.InputSubmit);
             Assert.Equal("Music", fsm.currentState.name);
             Assert.Equal(CharacterType.Hikaru, _holder.SelectedCharacter);
         }
@@ -45,8 +45,8 @@ namespace Game.Tests
         {
             var (fsm, _) = CharacterScene(canSelectHikaru: false);
 
-            Press(Action(fsm, 0, "_right"));
-            Press(cancel ? MornUGUIGlobal.I.InputCancel : MornUGUIGlobal.I.InputSubmit);
+            TestScene.Press(Action(fsm, 0, "_right"));
+            TestScene.Press(cancel ? MornUGUIGlobal.I.InputCancel : MornUGUIGlobal.I.InputSubmit);
 
             Assert.Equal(expected, fsm.currentState.name);
             Assert.Equal(!cancel, Source("_seSource").OneShots.Any(s => s.clip == _ng));
@@ -58,7 +58,7 @@ namespace Game.Tests
             var (fsm, songs) = MusicScene(4);
             var select = fsm.states[0].behaviours[1];
 
-            Press(Action(fsm, 0, "_down"), 6);
+            TestScene.Press(Action(fsm, 0, "_down"), 6);
 
             Assert.Same(songs[1], _holder.LatestMusic);
             var panels = Host.Get<List<MusicPanel>>(select, "_musicPanels");
@@ -68,7 +68,7 @@ namespace Game.Tests
             var preview = MornSoundSourceCtrl.I.GetSource(MornSoundSourceType.Bgm);
             Assert.True(preview.clip == songs[1].Preview && preview.isPlaying && preview.loop);
 
-            Press(MornUGUIGlobal.I.InputSubmit);
+            TestScene.Press(MornUGUIGlobal.I.InputSubmit);
             Assert.Equal("Difficulty", fsm.currentState.name);
         }
 
@@ -82,7 +82,7 @@ namespace Game.Tests
             var centre = Host.Get<List<MusicPanel>>(select, "_musicPanels")[1];
             Assert.Equal("???", Host.Get<TextMeshProUGUI>(centre, "_titleText").text);
 
-            Press(MornUGUIGlobal.I.InputSubmit);
+            TestScene.Press(MornUGUIGlobal.I.InputSubmit);
             Assert.Equal("Select", fsm.currentState.name);
             Assert.Same(_ng, Source("_voiceSource").clip);
         }
@@ -98,7 +98,7 @@ namespace Game.Tests
                          ("_right", DifficultyType.Easy), ("_left", DifficultyType.Hard),
                      })
             {
-                Press(Action(fsm, 0, key));
+                TestScene.Press(Action(fsm, 0, key));
                 Assert.Equal(expected, _holder.SelectedDifficulty);
             }
 
@@ -122,7 +122,7 @@ namespace Game.Tests
         {
             var (fsm, _) = MusicScene(3);
 
-            Press(Action(fsm, 0, "_option"));
+            TestScene.Press(Action(fsm, 0, "_option"));
 
             Assert.Equal("Option", fsm.currentState.name);
         }
@@ -131,7 +131,7 @@ namespace Game.Tests
         public void J22_DifficultyStepsWithinEasyToHardThenGoes()
         {
             var (fsm, _) = MusicScene(3);
-            Press(MornUGUIGlobal.I.InputSubmit);
+            TestScene.Press(MornUGUIGlobal.I.InputSubmit);
             Assert.Equal("Difficulty", fsm.currentState.name);
 
             foreach (var (key, expected) in new[]
@@ -140,12 +140,12 @@ namespace Game.Tests
                          ("_down", DifficultyType.Hard), ("_up", DifficultyType.Normal),
                      })
             {
-                Press(Action(fsm, 1, key));
+                TestScene.Press(Action(fsm, 1, key));
                 Assert.Equal(expected, _holder.SelectedDifficulty);
             }
 
             Assert.Equal("NORMAL", Host.Get<TextMeshProUGUI>(Row(fsm.states[0].behaviours[1]), "_difficulityImageText").text);
-            Press(MornUGUIGlobal.I.InputSubmit);
+            TestScene.Press(MornUGUIGlobal.I.InputSubmit);
             Assert.Equal("Game", fsm.currentState.name);
             Assert.Same(Voice("_voiceConfigDaia").Go[0], Source("_voiceSource").clip);
         }
@@ -157,7 +157,7 @@ namespace Game.Tests
         {
             var (fsm, _) = MusicScene(3, tutorial: tutorial, start: "Difficulty");
 
-            Press(Action(fsm, 1, key));
+            TestScene.Press(Action(fsm, 1, key));
 
             Assert.Equal(DifficultyType.Easy, _holder.SelectedDifficulty);
         }
@@ -167,14 +167,14 @@ namespace Game.Tests
         {
             var fsm = OptionScene(out var items);
 
-            Press(Action(fsm, 0, "_right"));
-            Press(Action(fsm, 0, "_down"));
-            Press(Action(fsm, 0, "_left"));
+            TestScene.Press(Action(fsm, 0, "_right"));
+            TestScene.Press(Action(fsm, 0, "_down"));
+            TestScene.Press(Action(fsm, 0, "_left"));
 
             Assert.True(SaveManagerUtil.TryLoad(out var stored));
             Assert.Equal((1.5f, -0.01f), (stored.HighSpeedRate, stored.TimingOffset));
             Assert.Equal(new[] { "x1.5", "-10ms" }, items.Select(i => Host.Get<TextMeshProUGUI>(i, "_textValue").text));
-            Press(MornUGUIGlobal.I.InputCancel);
+            TestScene.Press(MornUGUIGlobal.I.InputCancel);
             Assert.Equal("Select", fsm.currentState.name);
         }
 
@@ -188,12 +188,12 @@ namespace Game.Tests
             var fsm = OptionScene(out _);
             if (category == Category.timing)
             {
-                Press(Action(fsm, 0, "_down"));
+                TestScene.Press(Action(fsm, 0, "_down"));
                 _save.TimingOffset = value;
             }
             else _save.HighSpeedRate = value;
 
-            Press(Action(fsm, 0, key));
+            TestScene.Press(Action(fsm, 0, key));
 
             Assert.Equal(value, category == Category.timing ? _save.TimingOffset : _save.HighSpeedRate);
         }
@@ -226,8 +226,8 @@ namespace Game.Tests
             Host.Set(state, "_canSelectDaia", true);
             Host.Set(state, "_canSelectHikaru", canSelectHikaru);
             Host.Set(state, "_canSelectSeika", true);
-            var controller = Child<CharacterSelectController>(scene, "Characters");
-            foreach (var field in new[] { "_daia", "_hikaru", "_seika" }) Host.Set(controller, field, Child<MenuChara>(scene, field));
+            var controller = TestScene.Child<CharacterSelectController>(scene, "Characters");
+            foreach (var field in new[] { "_daia", "_hikaru", "_seika" }) Host.Set(controller, field, TestScene.Child<MenuChara>(scene, field));
             Host.Set(controller, "_commentBases", new Sprite[3]);
             Host.Set(controller, "_gaugeOutsideImages", new Sprite[3]);
             Host.Set(controller, "_gaugeColors", new Color[3]);
@@ -271,13 +271,13 @@ namespace Game.Tests
             Host.Set(state, "_centerIndex", 1);
             Host.Set(state, "_musicPanels", Enumerable.Range(0, 3).Select(i =>
             {
-                var panel = Child<MusicPanel>(scene, "Panel" + i);
+                var panel = TestScene.Child<MusicPanel>(scene, "Panel" + i);
                 panel.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 130 - 130 * i);
                 Own<TextMeshProUGUI>(panel, "_titleText");
                 Own<Image>(panel, "_selectorFrame");
                 return panel;
             }).ToList());
-            var row = Child<MusicSelectRow>(scene, "Row");
+            var row = TestScene.Child<MusicSelectRow>(scene, "Row");
             Own<TextMeshProUGUI>(row, "_musicName");
             Own<TextMeshProUGUI>(row, "_difficulityImageText");
             Host.Set(row, "_clearTypeTextSprite", new Sprite[Enum.GetValues<MusicClearType>().Length]);
@@ -294,10 +294,10 @@ namespace Game.Tests
             var fsm = Host.Scene<MenuLifetimeScope>(out var scene, typeof(MusicOptionState));
             Shared(scene);
             Host.Link(fsm.states[0].behaviours[0], "_previous", fsm.AddState("Select"));
-            var controller = Child<MusicOptionController>(scene, "Options");
+            var controller = TestScene.Child<MusicOptionController>(scene, "Options");
             items = Host.Set(controller, "_items", new[] { Category.highspeed, Category.timing }.Select(c =>
             {
-                var item = Child<MusicOptionItem>(scene, c.ToString());
+                var item = TestScene.Child<MusicOptionItem>(scene, c.ToString());
                 Host.Set(item, "_category", c);
                 Own<TextMeshProUGUI>(item, "_textValue");
                 return item;
@@ -319,31 +319,15 @@ namespace Game.Tests
         private static InputAction Action(ArborFSM fsm, int state, string field) =>
             Host.Get<InputActionReference>(fsm.states[state].behaviours.Last(), field).action;
 
-        private static T Child<T>(GameObject parent, string name) where T : Component
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform);
-            return go.AddComponent<T>();
-        }
-
         /// <summary>The text and image that fields not given their own share, as the scene's first ones.</summary>
         private static void Shared(GameObject scene)
         {
-            Child<TextMeshProUGUI>(scene, "SharedText");
-            Child<Image>(scene, "SharedImage");
+            TestScene.Child<TextMeshProUGUI>(scene, "SharedText");
+            TestScene.Child<Image>(scene, "SharedImage");
         }
 
         /// <summary>Gives a component its own child for a field that would otherwise share the scene's first one.</summary>
         private static void Own<T>(Component owner, string field) where T : Component =>
-            Host.Set(owner, field, Child<T>(owner.gameObject, field));
-
-        /// <summary>Presses for one frame, lets go, and runs the given frames more.</summary>
-        private static void Press(InputAction action, int frames = 0)
-        {
-            action.Press();
-            EngineLoop.Tick();
-            action.Release();
-            for (var i = 0; i < frames; i++) EngineLoop.Tick();
-        }
+            Host.Set(owner, field, TestScene.Child<T>(owner.gameObject, field));
     }
 }
