@@ -1,7 +1,6 @@
 // Library replacement (working): MornLocalize; a comma-separated table (header row of columns, a row per key) looked up by column and key.
 using System;
 using System.Collections.Generic;
-using System.Text;
 using MornGlobal;
 using UnityEngine;
 
@@ -55,22 +54,20 @@ namespace MornLocalize
     public sealed class MornLocalizeGlobal : MornGlobalBase<MornLocalizeGlobal>
     {
         [SerializeField] private TextAsset _table;
-        private TextAsset _parsedAsset;
         private string _parsedText;
         private MornLocalizeSettings _settings;
 
         protected override string ModuleName => "MornLocalize";
 
-        /// <summary>The parsed table; parsed once and again only when the text asset or its text changes.</summary>
+        /// <summary>The parsed table; parsed once and again only when the table's text changes.</summary>
         public MornLocalizeSettings Settings
         {
             get
             {
                 var text = _table != null ? _table.text : null;
-                if (_settings == null || !ReferenceEquals(_parsedAsset, _table) || !ReferenceEquals(_parsedText, text))
+                if (_settings == null || !ReferenceEquals(_parsedText, text))
                 {
                     _settings = new MornLocalizeSettings(text);
-                    _parsedAsset = _table;
                     _parsedText = text;
                 }
 
@@ -81,23 +78,23 @@ namespace MornLocalize
 
     /// <summary>
     /// The table: the first line is the header (first cell names the key column, then the columns such as
-    /// jp, en, startFrame), each further line a key and its cells. A cell may be quoted ("a, b"; "" is a quote).
+    /// jp, en, startFrame), each further line a key and its cells, separated by commas.
     /// </summary>
     public sealed class MornLocalizeSettings
     {
         private readonly Dictionary<string, int> _columns = new();
-        private readonly Dictionary<string, List<string>> _rows = new();
+        private readonly Dictionary<string, string[]> _rows = new();
 
         public MornLocalizeSettings(string csv)
         {
             if (string.IsNullOrEmpty(csv)) return;
             var lines = csv.Split('\n');
             var header = SplitLine(lines[0]);
-            for (var i = 1; i < header.Count; i++) _columns.TryAdd(header[i].Trim(), i);
+            for (var i = 1; i < header.Length; i++) _columns.TryAdd(header[i].Trim(), i);
             for (var i = 1; i < lines.Length; i++)
             {
                 var cells = SplitLine(lines[i]);
-                if (cells.Count > 0 && cells[0].Length > 0) _rows.TryAdd(cells[0].Trim(), cells);
+                if (cells[0].Length > 0) _rows.TryAdd(cells[0].Trim(), cells);
             }
         }
 
@@ -106,35 +103,9 @@ namespace MornLocalize
         {
             if (column == null || key == null) return null;
             if (!_columns.TryGetValue(column, out var index) || !_rows.TryGetValue(key, out var cells)) return null;
-            return index < cells.Count ? cells[index] : null;
+            return index < cells.Length ? cells[index] : null;
         }
 
-        private static List<string> SplitLine(string line)
-        {
-            var cells = new List<string>();
-            var cell = new StringBuilder();
-            var quoted = false;
-            line = line.TrimEnd('\r');
-            for (var i = 0; i < line.Length; i++)
-            {
-                var c = line[i];
-                if (quoted)
-                {
-                    if (c != '"') cell.Append(c);
-                    else if (i + 1 < line.Length && line[i + 1] == '"') cell.Append(line[++i]);
-                    else quoted = false;
-                }
-                else if (c == '"' && cell.Length == 0) quoted = true;
-                else if (c == ',')
-                {
-                    cells.Add(cell.ToString());
-                    cell.Clear();
-                }
-                else cell.Append(c);
-            }
-
-            if (line.Length > 0) cells.Add(cell.ToString());
-            return cells;
-        }
+        private static string[] SplitLine(string line) => line.TrimEnd('\r').Split(',');
     }
 }
