@@ -13,26 +13,15 @@ namespace DG.Tweening
 
     public enum Ease
     {
-        Unset,
         Linear,
-        InSine,
         OutSine,
         InOutSine,
         InQuad,
         OutQuad,
-        InOutQuad,
-        InCubic,
         OutCubic,
-        InOutCubic,
-        InQuart,
-        OutQuart,
-        InOutQuart,
-        InQuint,
         OutQuint,
-        InOutQuint,
         InBack,
         OutBack,
-        InOutBack,
     }
 
     public enum LoopType
@@ -384,36 +373,18 @@ namespace DG.Tweening
             const float halfPi = MathF.PI / 2;
             switch (ease)
             {
-                case Ease.InSine: return 1 - MathF.Cos(t * halfPi);
                 case Ease.OutSine: return MathF.Sin(t * halfPi);
                 case Ease.InOutSine: return -0.5f * (MathF.Cos(MathF.PI * t) - 1);
                 case Ease.InQuad: return t * t;
                 case Ease.OutQuad: return -t * (t - 2);
-                case Ease.InOutQuad: return InOut(t, 2);
-                case Ease.InCubic: return t * t * t;
                 case Ease.OutCubic: return 1 - MathF.Pow(1 - t, 3);
-                case Ease.InOutCubic: return InOut(t, 3);
-                case Ease.InQuart: return MathF.Pow(t, 4);
-                case Ease.OutQuart: return 1 - MathF.Pow(1 - t, 4);
-                case Ease.InOutQuart: return InOut(t, 4);
-                case Ease.InQuint: return MathF.Pow(t, 5);
                 case Ease.OutQuint: return 1 - MathF.Pow(1 - t, 5);
-                case Ease.InOutQuint: return InOut(t, 5);
                 case Ease.InBack: return t * t * ((Overshoot + 1) * t - Overshoot);
                 case Ease.OutBack:
                     t -= 1;
                     return t * t * ((Overshoot + 1) * t + Overshoot) + 1;
-                case Ease.InOutBack:
-                    const float s = Overshoot * 1.525f;
-                    t *= 2;
-                    if (t < 1) return 0.5f * (t * t * ((s + 1) * t - s));
-                    t -= 2;
-                    return 0.5f * (t * t * ((s + 1) * t + s) + 2);
                 default: return t;
             }
         }
-
-        private static float InOut(float t, int power) =>
-            t < 0.5f ? MathF.Pow(2 * t, power) / 2 : 1 - MathF.Pow(2 - 2 * t, power) / 2;
     }
 }
