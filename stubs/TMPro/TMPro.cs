@@ -25,7 +25,6 @@ namespace TMPro
         public TMP_FontAsset font { get; set; }
         public Material fontMaterial { get; set; }
         public TextAlignmentOptions alignment { get; set; }
-        public float fontSize { get; set; } = 36;
     }
 
     public class TextMeshProUGUI : TMP_Text

@@ -31,7 +31,6 @@ namespace UnityEngine
     public enum TextureFormat
     {
         RGB24,
-        RGBA32,
     }
 
     public class Texture : Object
@@ -70,32 +69,14 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        private readonly Dictionary<string, object> _values = new();
-
-        public Material()
-        {
-        }
-
-        public Material(Material source)
-        {
-            if (source != null) _values = new Dictionary<string, object>(source._values);
-        }
-
-        public Color color { get; set; } = Color.white;
-        public void SetFloat(string property, float value) => _values[property] = value;
-        public void SetFloat(int id, float value) => _values[id.ToString()] = value;
-        public float GetFloat(string property) => _values.TryGetValue(property, out var v) ? (float)v : 0f;
-        public float GetFloat(int id) => GetFloat(id.ToString());
-        public void SetColor(string property, Color value) => _values[property] = value;
+        private readonly Dictionary<int, float> _floats = new();
+        public void SetFloat(int id, float value) => _floats[id] = value;
     }
 
     public class MaterialPropertyBlock
     {
-        private readonly Dictionary<string, object> _values = new();
-        public void SetFloat(string property, float value) => _values[property] = value;
-        public void SetFloat(int id, float value) => _values[id.ToString()] = value;
-        public void SetColor(string property, Color value) => _values[property] = value;
-        public float GetFloat(string property) => _values.TryGetValue(property, out var v) ? (float)v : 0f;
+        private readonly Dictionary<int, float> _floats = new();
+        public void SetFloat(int id, float value) => _floats[id] = value;
     }
 
     /// <summary>A text asset; the host sets its text.</summary>
@@ -120,13 +101,10 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled { get; set; } = true;
-        public Material material { get; set; } = new();
-        public Material sharedMaterial { get => material; set => material = value; }
-        public int sortingOrder { get; set; }
         private MaterialPropertyBlock _block;
+        public Material material { get; set; } = new();
+        public int sortingOrder { get; set; }
         public void SetPropertyBlock(MaterialPropertyBlock block) => _block = block;
-        public void GetPropertyBlock(MaterialPropertyBlock block) { }
     }
 
     public class SpriteRenderer : Renderer
@@ -151,7 +129,6 @@ namespace UnityEngine
         public bool GetBool(int id) => _params.TryGetValue(id, out var v) && (bool)v;
         public void SetFloat(string name, float value) => _params[StringToHash(name)] = value;
         public void SetFloat(int id, float value) => _params[id] = value;
-        public void SetInteger(string name, int value) => _params[StringToHash(name)] = value;
 
         public void SetTrigger(string name) => Triggers.Add(name);
         public void SetTrigger(int id) => Triggers.Add(id.ToString());
@@ -164,14 +141,11 @@ namespace UnityEngine
     {
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
-        public void Play(bool withChildren) => isPlaying = true;
         public void Stop() => isPlaying = false;
-        public void Stop(bool withChildren) => isPlaying = false;
         public void Clear() { }
     }
 
     public class Camera : Behaviour
     {
-        public static Camera main { get; set; }
     }
 }

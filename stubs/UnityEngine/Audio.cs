@@ -82,8 +82,6 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public bool loop { get; set; }
         public bool playOnAwake { get; set; }
-        public float pitch { get; set; } = 1f;
-        public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
         public bool isPlaying { get; private set; }
         public float time { get; set; }
 
@@ -145,7 +143,7 @@ namespace UnityEngine
             }
             else
             {
-                time += dt * pitch;
+                time += dt;
             }
 
             if (time < clip.length) return;
@@ -174,9 +172,5 @@ namespace UnityEngine.Audio
         }
 
         public bool GetFloat(string name, out float value) => _values.TryGetValue(name, out value);
-    }
-
-    public class AudioMixerGroup : Object
-    {
     }
 }

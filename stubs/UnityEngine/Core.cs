@@ -11,11 +11,8 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; internal set; } = 1f / 60;
-        public static float unscaledDeltaTime => deltaTime;
-        public static float unscaledTime => time;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup => time;
 
         internal static void Advance(float dt)
         {
@@ -171,7 +168,6 @@ namespace UnityEngine
             _values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
 
         public static void SetInt(string key, int value) => _values[key] = value;
-        public static bool HasKey(string key) => _values.ContainsKey(key);
         public static void DeleteAll() => _values.Clear();
 
         public static void Save()
@@ -188,30 +184,6 @@ namespace UnityEngine
     public sealed class HeaderAttribute : Attribute
     {
         public HeaderAttribute(string header)
-        {
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class TooltipAttribute : Attribute
-    {
-        public TooltipAttribute(string tooltip)
-        {
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SpaceAttribute : Attribute
-    {
-        public SpaceAttribute(float height = 8)
-        {
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class RangeAttribute : Attribute
-    {
-        public RangeAttribute(float min, float max)
         {
         }
     }

@@ -47,21 +47,12 @@ namespace UnityEngine
         }
 
         public static string TextArea(string text) => text;
-        public static string TextField(string text) => text;
 
         public static void BeginVertical()
         {
         }
 
         public static void EndVertical()
-        {
-        }
-
-        public static void BeginHorizontal()
-        {
-        }
-
-        public static void EndHorizontal()
         {
         }
     }

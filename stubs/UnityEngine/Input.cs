@@ -11,9 +11,7 @@ namespace UnityEngine.InputSystem
         private static readonly List<InputAction> _all = new();
         private bool _held;
         private bool _pressPending;
-        private bool _releasePending;
         private bool _pressedThisFrame;
-        private bool _releasedThisFrame;
 
         static InputAction()
         {
@@ -32,11 +30,9 @@ namespace UnityEngine.InputSystem
         public string name { get; }
         public bool enabled { get; private set; }
         public void Enable() => enabled = true;
-        public void Disable() => enabled = false;
 
         public bool WasPressedThisFrame() => enabled && _pressedThisFrame;
         public bool WasPerformedThisFrame() => enabled && _pressedThisFrame;
-        public bool WasReleasedThisFrame() => enabled && _releasedThisFrame;
         public bool IsPressed() => enabled && _held;
 
         /// <summary>Host API: pushes the control down; seen from the next frame.</summary>
@@ -47,17 +43,12 @@ namespace UnityEngine.InputSystem
         }
 
         /// <summary>Host API: lets the control go.</summary>
-        public void Release()
-        {
-            _held = false;
-            _releasePending = true;
-        }
+        public void Release() => _held = false;
 
         private void Step()
         {
             _pressedThisFrame = _pressPending;
-            _releasedThisFrame = _releasePending;
-            _pressPending = _releasePending = false;
+            _pressPending = false;
         }
     }
 
@@ -97,7 +88,6 @@ namespace UnityEngine.InputSystem
         }
 
         public bool wasPressedThisFrame => Action.WasPressedThisFrame();
-        public bool isPressed => Action.IsPressed();
     }
 
     public class AnyKeyControl
@@ -110,7 +100,6 @@ namespace UnityEngine.InputSystem
         }
 
         public bool wasPressedThisFrame => _keyboard.Keys.Values.Any(k => k.wasPressedThisFrame);
-        public bool isPressed => _keyboard.Keys.Values.Any(k => k.isPressed);
     }
 
     public class Keyboard
@@ -122,7 +111,7 @@ namespace UnityEngine.InputSystem
             anyKey = new AnyKeyControl(this);
         }
 
-        public static Keyboard current { get; set; } = new();
+        public static Keyboard current { get; } = new();
         public AnyKeyControl anyKey { get; }
         public KeyControl this[Key key] => Keys[key];
 

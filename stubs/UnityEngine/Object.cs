@@ -59,9 +59,6 @@ namespace UnityEngine
             return clone;
         }
 
-        public static T FindFirstObjectByType<T>() where T : Object =>
-            EngineLoop.AllObjects().OfType<T>().FirstOrDefault();
-
         internal Object ShallowCopy()
         {
             var copy = (Object)MemberwiseClone();
@@ -162,7 +159,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => Components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.IsDestroyed);
         public T GetComponent<T>() => Components.OfType<T>().FirstOrDefault(c => !((Object)(object)c).IsDestroyed);
-        public bool TryGetComponent<T>(out T component) => (component = GetComponent<T>()) != null;
         public T[] GetComponents<T>() => Components.OfType<T>().ToArray();
 
         public T GetComponentInChildren<T>(bool includeInactive = false) =>
@@ -235,7 +231,6 @@ namespace UnityEngine
         public bool CompareTag(string t) => gameObject.CompareTag(t);
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);

@@ -71,13 +71,6 @@ namespace UnityEngine
             return null;
         }
 
-        public void SetAsLastSibling()
-        {
-            if (ParentRef == null) return;
-            ParentRef.ChildList.Remove(this);
-            ParentRef.ChildList.Add(this);
-        }
-
         internal void ResetChildren()
         {
             ParentRef = null;

@@ -51,18 +51,7 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
-        public enum Type
-        {
-            Simple,
-            Sliced,
-            Tiled,
-            Filled,
-        }
-
         public Sprite sprite { get; set; }
-        public float fillAmount { get; set; } = 1f;
-        public Type type { get; set; }
-        public bool preserveAspect { get; set; }
 
         public void SetNativeSize()
         {
@@ -77,7 +66,6 @@ namespace UnityEngine.UI
     public class Selectable : Behaviour
     {
         public bool interactable { get; set; } = true;
-        public void Select() => EventSystem.current?.SetSelectedGameObject(gameObject);
     }
 
     public class Button : Selectable
@@ -177,11 +165,7 @@ namespace UnityEngine.EventSystems
     {
         private static EventSystem _current;
 
-        public static EventSystem current
-        {
-            get => _current != null ? _current : null;
-            set => _current = value;
-        }
+        public static EventSystem current => _current != null ? _current : null;
 
         public GameObject currentSelectedGameObject { get; private set; }
 
@@ -203,15 +187,6 @@ namespace UnityEngine.EventSystems
 
             if (selected == null) return;
             foreach (var h in selected.GetComponents<ISelectHandler>()) h.OnSelect(data);
-        }
-
-        /// <summary>Host API: submits the current selection.</summary>
-        public void Submit()
-        {
-            if (currentSelectedGameObject == null) return;
-            var data = new BaseEventData(this);
-            foreach (var h in currentSelectedGameObject.GetComponents<ISubmitHandler>()) h.OnSubmit(data);
-            currentSelectedGameObject.GetComponent<UI.Button>()?.onClick.Invoke();
         }
     }
 }

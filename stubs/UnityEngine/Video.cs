@@ -48,8 +48,6 @@ namespace UnityEngine.Video
         public VideoClip clip { get; set; }
         public bool isLooping { get; set; }
         public bool playOnAwake { get; set; }
-        public string url { get; set; }
-        public RenderTexture targetTexture { get; set; }
         public bool isPrepared { get; private set; }
         public bool isPlaying { get; private set; }
         public double time { get; set; }
@@ -121,12 +119,5 @@ namespace UnityEngine.Video
             _frame = (long)clip.frameCount;
             isPlaying = false;
         }
-    }
-}
-
-namespace UnityEngine
-{
-    public class RenderTexture : Texture
-    {
     }
 }
