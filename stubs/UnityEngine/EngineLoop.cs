@@ -112,16 +112,6 @@ namespace UnityEngine
             _context.Drain();
         }
 
-        internal static IEnumerable<Object> AllObjects()
-        {
-            foreach (var go in _objects.ToArray())
-            {
-                if (go.IsDestroyed) continue;
-                yield return go;
-                foreach (var c in go.Components) yield return c;
-            }
-        }
-
         internal static IEnumerable<GameObject> Objects => _objects.Where(g => !g.IsDestroyed);
 
         private static IEnumerable<Behaviour> Ordered() =>

@@ -54,9 +54,7 @@ namespace UnityEngine
                 return (T)(Object)copy.Components[index];
             }
 
-            var clone = (T)original.MemberwiseClone();
-            clone.IsDestroyed = false;
-            return clone;
+            return (T)original.ShallowCopy();
         }
 
         internal Object ShallowCopy()
