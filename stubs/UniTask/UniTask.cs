@@ -12,13 +12,7 @@ namespace Cysharp.Threading.Tasks
 {
     public enum PlayerLoopTiming
     {
-        Initialization,
-        EarlyUpdate,
-        FixedUpdate,
-        PreUpdate,
         Update,
-        PreLateUpdate,
-        PostLateUpdate,
     }
 
     [AsyncMethodBuilder(typeof(AsyncUniTaskMethodBuilder))]
@@ -45,10 +39,6 @@ namespace Cysharp.Threading.Tasks
         public static UniTask Delay(TimeSpan delayTimeSpan, bool ignoreTimeScale = false,
             PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default) =>
             Wait((float)delayTimeSpan.TotalSeconds, false, cancellationToken);
-
-        public static UniTask Delay(int millisecondsDelay, bool ignoreTimeScale = false,
-            PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default) =>
-            Wait(millisecondsDelay / 1000f, false, cancellationToken);
 
         public static UniTask Yield(CancellationToken cancellationToken = default) => Wait(0, true, cancellationToken);
 

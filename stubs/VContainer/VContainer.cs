@@ -43,13 +43,21 @@ namespace VContainer
     public sealed class RegistrationBuilder
     {
         internal readonly Type ImplementationType;
+        internal readonly bool IsInstance;
         internal readonly object Instance;
         internal readonly bool InjectInstance;
         internal readonly List<Type> InterfaceTypes = new();
 
+        internal RegistrationBuilder(Type implementationType)
+        {
+            ImplementationType = implementationType;
+        }
+
+        /// <summary>An instance registration; a null instance resolves as null.</summary>
         internal RegistrationBuilder(Type implementationType, object instance, bool injectInstance)
         {
             ImplementationType = implementationType;
+            IsInstance = true;
             Instance = instance;
             InjectInstance = injectInstance;
         }
@@ -57,12 +65,6 @@ namespace VContainer
         public RegistrationBuilder As<TInterface>()
         {
             InterfaceTypes.Add(typeof(TInterface));
-            return this;
-        }
-
-        public RegistrationBuilder AsSelf()
-        {
-            InterfaceTypes.Add(ImplementationType);
             return this;
         }
 
@@ -87,25 +89,18 @@ namespace VContainer
         internal readonly List<RegistrationBuilder> Registrations = new();
         internal readonly List<Action<IObjectResolver>> BuildCallbacks = new();
 
-        public RegistrationBuilder Register<T>(Lifetime lifetime)
-        {
-            var r = new RegistrationBuilder(typeof(T), null, false);
-            Registrations.Add(r);
-            return r;
-        }
+        public RegistrationBuilder Register<T>(Lifetime lifetime) => Add(new RegistrationBuilder(typeof(T)));
 
-        public RegistrationBuilder RegisterInstance<T>(T instance)
-        {
-            var r = new RegistrationBuilder(typeof(T), instance, false);
-            Registrations.Add(r);
-            return r;
-        }
+        public RegistrationBuilder RegisterInstance<T>(T instance) =>
+            Add(new RegistrationBuilder(typeof(T), instance, false));
 
-        internal RegistrationBuilder RegisterInjectedInstance<T>(T instance)
+        internal RegistrationBuilder RegisterInjectedInstance<T>(T instance) =>
+            Add(new RegistrationBuilder(typeof(T), instance, true));
+
+        private RegistrationBuilder Add(RegistrationBuilder registration)
         {
-            var r = new RegistrationBuilder(typeof(T), instance, true);
-            Registrations.Add(r);
-            return r;
+            Registrations.Add(registration);
+            return registration;
         }
 
         public void RegisterBuildCallback(Action<IObjectResolver> callback) => BuildCallbacks.Add(callback);
@@ -131,7 +126,7 @@ namespace VContainer
             _parent = parent;
             foreach (var r in builder.Registrations)
             {
-                if (r.Instance != null) _singletons[r] = r.Instance;
+                if (r.IsInstance) _singletons[r] = r.Instance;
                 foreach (var key in r.Keys) _registrations[key] = r;
             }
         }
