@@ -174,13 +174,17 @@ namespace UnityEngine
 
         private static void RunPendingAwake()
         {
-            while (true)
+            Behaviour[] pending;
+            while ((pending = Ordered().Where(IsPending).ToArray()).Length > 0)
             {
-                var pending = Ordered().FirstOrDefault(b => !b.Awoken && b.gameObject.activeInHierarchy);
-                if (pending == null) return;
-                Awake(pending);
+                foreach (var b in pending)
+                {
+                    if (IsPending(b)) Awake(b);
+                }
             }
         }
+
+        private static bool IsPending(Behaviour b) => !b.Awoken && !b.IsDestroyed && b.gameObject.activeInHierarchy;
 
         private static void Awake(Behaviour b)
         {
