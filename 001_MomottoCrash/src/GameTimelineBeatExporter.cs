@@ -23,9 +23,7 @@ namespace MomottoCrash
             {
                 var time = (float)marker.time;
                 Debug.Log(time);
-                // A first marker at exactly 0 leaves prevTime at 0, so no in-between beats are
-                // added after it.
-                if (prevTime > 0)
+                if (prevTime >= 0)
                 {
                     var diffTime = time - prevTime;
 

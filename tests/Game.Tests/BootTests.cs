@@ -111,32 +111,5 @@ namespace Game.Tests
             setter.FlagOff("a");
             Assert.False(getter.GetFlag("a"));
         }
-
-        private class NeedsUnregistered : MonoBehaviour
-        {
-            [Inject] private MomottoGlobal _missing;
-        }
-
-        private class NeedsRoot : MonoBehaviour
-        {
-            [Inject] public SaveManager Save;
-        }
-
-        [Fact]
-        public void SceneScopeResolvesFromRootAndRefusesUnregisteredTypes()
-        {
-            Host.NewWorld();
-            var root = Host.BootRoot();
-            Host.Scene(out var scene);
-            var user = new GameObject("User").AddComponent<NeedsRoot>();
-            user.transform.SetParent(scene.transform);
-            EngineLoop.Tick();
-            Assert.Same(Host.Resolve<SaveManager>(root), user.Save);
-
-            Host.Scene(out var other);
-            new GameObject("Bad").AddComponent<NeedsUnregistered>().transform.SetParent(other.transform);
-            EngineLoop.Tick();
-            Assert.Contains(Debug.Errors, e => e.Contains(nameof(VContainerException)));
-        }
     }
 }

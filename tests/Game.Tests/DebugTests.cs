@@ -118,9 +118,10 @@ namespace Game.Tests
 
             exporter.Export();
 
-            // A first marker at 0 adds no beats after it; the 1.0 to 1.6 gap is split into sixths.
-            var expected = new[] { 0f, 1f, 1.1f, 1.2f, 1.3f, 1.4f, 1.5f, 1.6f, float.MaxValue };
-            Assert.Equal(expected, Enumerable.Range(0, 9).Select(i => memo.GetBeatTiming(i)),
+            // Both gaps, the first from a marker at 0, are split into sixths.
+            var expected = new[] { 0f, 1f / 6, 2f / 6, 0.5f, 4f / 6, 5f / 6, 1f, 1.1f, 1.2f, 1.3f, 1.4f, 1.5f, 1.6f,
+                float.MaxValue };
+            Assert.Equal(expected, Enumerable.Range(0, 14).Select(i => memo.GetBeatTiming(i)),
                 new FloatNear());
         }
 

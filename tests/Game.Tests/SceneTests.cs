@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Arbor;
 using Example;
 using MomottoCrash;
@@ -46,6 +47,12 @@ namespace Game.Tests
             Host.Link(state, link, target);
             var ui = new GameObject("UI").AddComponent(uiType);
             ui.transform.SetParent(scene.transform);
+            foreach (var field in uiType.GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+                         .Where(f => f.FieldType == typeof(Button)))
+            {
+                field.SetValue(ui, TestScene.Child<Button>(ui.gameObject, field.Name));
+            }
+
             SceneBlanks.Fill(scene);
             EngineLoop.Tick();
 
