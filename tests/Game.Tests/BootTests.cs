@@ -5,7 +5,6 @@ using MornFlag;
 using MornLocalize;
 using MornSave;
 using UnityEngine;
-using VContainer;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]

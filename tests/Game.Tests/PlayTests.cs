@@ -95,7 +95,8 @@ namespace Game.Tests
         [Fact]
         public void J9_AutoPlayJudgesEveryNotePerfect()
         {
-            var fsm = Play("00000000 10102000 30004000 10000000 E", out var logic, out var notes, auto: true);
+            // Notes one tick apart: each auto press is judged once, with its own key.
+            var fsm = Play("00000000 11210000 30004000 10000000 E", out var logic, out var notes, auto: true);
             var ended = false;
             logic.OnGameEnd.Subscribe(_ => ended = true);
             var (combo, score) = (Last(logic.OnComboChanged), Last(logic.OnScoreChanged));
@@ -103,8 +104,8 @@ namespace Game.Tests
             EngineLoop.TickUntil(() => ended, 600);
 
             Assert.Equal("End", fsm.currentState.name);
-            Assert.Equal((5, 0, 0, 0), (notes.PerfectCount, notes.GoodCount, notes.BadCount, notes.MissCount));
-            Assert.Equal((5, notes.MaxScore), (combo(), score()));
+            Assert.Equal((6, 0, 0, 0), (notes.PerfectCount, notes.GoodCount, notes.BadCount, notes.MissCount));
+            Assert.Equal((6, notes.MaxScore), (combo(), score()));
         }
 
         [Theory]

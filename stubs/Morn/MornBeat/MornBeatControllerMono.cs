@@ -146,7 +146,11 @@ namespace MornBeat
         }
     }
 
-    /// <summary>The beat controller: plays on the AudioSource of its own GameObject (added if missing).</summary>
+    /// <summary>
+    /// The beat controller: plays on the AudioSource of its own GameObject (added if missing). Its ticks go
+    /// out before the lifetime scopes' Update, which reads the input they set.
+    /// </summary>
+    [DefaultExecutionOrder(-6000)]
     public class MornBeatControllerMono : MonoBehaviour
     {
         private readonly MornBeatPlayModule _playModule = new();
