@@ -18,6 +18,7 @@ namespace UnityEngine.Video
         private static readonly List<VideoPlayer> _all = new();
         private bool _preparing;
         private long _frame = -1;
+        private VideoClip _clip;
 
         static VideoPlayer()
         {
@@ -45,7 +46,17 @@ namespace UnityEngine.Video
         public event EventHandler prepareCompleted;
         public event EventHandler loopPointReached;
 
-        public VideoClip clip { get; set; }
+        /// <summary>A new clip starts from its beginning: the player stops and is no longer prepared.</summary>
+        public VideoClip clip
+        {
+            get => _clip;
+            set
+            {
+                if (value != _clip) Stop();
+                _clip = value;
+            }
+        }
+
         public bool isLooping { get; set; }
         public bool playOnAwake { get; set; }
         public bool isPrepared { get; private set; }

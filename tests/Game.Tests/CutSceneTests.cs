@@ -200,7 +200,8 @@ namespace Game.Tests
             Press(MornUGUIGlobal.I.InputSubmit);
             Assert.Equal(("Wait", "Next"), (fsm.currentState.name, text.text));
             Assert.True(EngineLoop.TickUntil(() => fsm.currentState.name == "Clips", 31));
-            Assert.Equal((clips[3], video2), (Source<CommonBgmSource>().clip, video.clip));
+            // The second movie on the same player starts from its beginning.
+            Assert.Equal((clips[3], video2, 0d), (Source<CommonBgmSource>().clip, video.clip, video.time));
             Assert.Contains((clips[4], 1f), Source<CommonSeSource>().OneShots);
             Assert.Equal(clips[5], Source<CommonVoiceSource>().clip);
         }
