@@ -163,16 +163,21 @@ namespace UnityEngine.EventSystems
     /// <summary>The UI selection model: selecting calls the handlers on the old and the new object.</summary>
     public class EventSystem : Behaviour
     {
-        private static EventSystem _current;
+        private static readonly List<EventSystem> _enabled = new();
 
-        public static EventSystem current => _current != null ? _current : null;
+        static EventSystem()
+        {
+            EngineLoop.OnReset += () => _enabled.Clear();
+        }
+
+        /// <summary>The first enabled EventSystem; one that is disabled or destroyed stops being current.</summary>
+        public static EventSystem current => _enabled.Count > 0 ? _enabled[0] : null;
 
         public GameObject currentSelectedGameObject { get; private set; }
 
-        private void Awake()
-        {
-            _current ??= this;
-        }
+        private void OnEnable() => _enabled.Add(this);
+
+        private void OnDisable() => _enabled.Remove(this);
 
         public void SetSelectedGameObject(GameObject selected)
         {

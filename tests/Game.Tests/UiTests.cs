@@ -7,6 +7,7 @@ using MornLocalize;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -65,6 +66,11 @@ namespace Game.Tests
         {
             Host.NewWorld();
             Host.BootRoot();
+            // The scene before this one had its own EventSystem, unloaded with it.
+            new GameObject("EventSystem", typeof(EventSystem));
+            EngineLoop.Tick();
+            SceneManager.LoadScene("Menu");
+            EngineLoop.Tick();
             var fsm = Host.Scene(out var scene);
             var focus = fsm.gameObject.AddComponent<ButtonAutoFocusState>();
             var menu = fsm.AddState("Menu", focus, fsm.gameObject.AddComponent<AudioPlayAction>());
