@@ -31,6 +31,14 @@ namespace Example
             var go = new GameObject("Root");
             var scope = go.AddComponent<RootLifetimeScope>();
             Object.DontDestroyOnLoad(go);
+            // The root scene holds a source for each shared audio channel.
+            foreach (var channel in new[] { typeof(CommonBgmSource), typeof(CommonSeSource), typeof(CommonVoiceSource) })
+            {
+                var channelObject = new GameObject(channel.Name, channel, typeof(AudioSource));
+                channelObject.transform.SetParent(go.transform);
+                Set(channelObject.GetComponent(channel), "_audioSource", channelObject.GetComponent<AudioSource>());
+            }
+
             SceneBlanks.Fill(go);
             EngineLoop.Tick();
             return scope;

@@ -182,8 +182,6 @@ namespace Game.Tests
 
             SceneBlanks.Fill(scene);
             image.color = Color.black;
-            // The root scene gives each shared source its own device.
-            Host.Set(Host.Resolve<CommonVoiceSource>(root), "_audioSource", new GameObject("Voice").AddComponent<AudioSource>());
             AudioSource Source<T>() => Host.Get<AudioSource>(Host.Resolve<T>(root), "_audioSource");
 
             EngineLoop.Tick();

@@ -35,6 +35,8 @@ namespace Game.Tests
             voice.Play(voiceClip, 0.8f);
             Assert.Equal((voiceClip, 0.8f, false, true),
                 (voiceSource.clip, voiceSource.volume, voiceSource.loop, voiceSource.isPlaying));
+            // Each channel has its own source: the BGM plays on under the voice.
+            Assert.Equal((bgmClip, true), (bgmSource.clip, bgmSource.isPlaying));
             voice.Stop();
             Assert.False(voiceSource.isPlaying);
         }
