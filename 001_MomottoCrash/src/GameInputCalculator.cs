@@ -104,26 +104,25 @@ namespace MomottoCrash
             }
             else
             {
-                // Once the 0.1 s window has passed the state goes to Pressing, and while it is
-                // still open it alternates End and None. The window check is the reverse of a
-                // press-then-release order, so change it with care.
-                if (_debugPressEndTime < Time.time)
+                // While the 0.1 s window is open the state is Pressing; once it has passed the
+                // press ends for one frame and then stays None.
+                if (Time.time <= _debugPressEndTime)
                 {
                     _debugPressState = InputState.Pressing;
                 }
                 else
                 {
-                    _debugPressState = _debugPressState == InputState.End ? InputState.None : InputState.End;
+                    _debugPressState = _debugPressState is InputState.End or InputState.None ? InputState.None : InputState.End;
                 }
             }
 
-            if (_debugKickEndTime < Time.time)
+            if (Time.time <= _debugKickEndTime)
             {
                 _debugKickState = InputState.Pressing;
             }
             else
             {
-                _debugKickState = _debugKickState == InputState.End ? InputState.None : InputState.End;
+                _debugKickState = _debugKickState is InputState.End or InputState.None ? InputState.None : InputState.End;
             }
         }
 

@@ -21,6 +21,7 @@ namespace MomottoCrash
         [SerializeField] private string _3dFrontLayer;
 
         private static readonly int _blurIntensity = Shader.PropertyToID("_BlurIntensity");
+        private float? _deathBaseAlpha;
         public CharacterType CharacterType { get; set; }
 
         /// <summary>
@@ -99,10 +100,12 @@ namespace MomottoCrash
                 // change does not reach other notes that share the asset.
                 var material = _deathRenderer.material;
                 var color = _deathRenderer.color;
-                var baseAlpha = color.a;
+                // The first crash's alpha is kept, so a pooled note that crashes again fades from
+                // it and not from the 0 its last crash left.
+                var baseAlpha = _deathBaseAlpha ??= color.a;
                 await MornTask.TransitionAsync(TimeSpan.FromSeconds(0.7f), rate =>
                 {
-                    // Over the transition alpha fades from its start value to 0 while blur rises
+                    // Over the transition alpha fades from its base value to 0 while blur rises
                     // from 0 to 100. At rate 0.5 with a start alpha of 1, that gives alpha 0.5 and
                     // blur 50.
                     color.a = Mathf.Lerp(baseAlpha, 0, rate);

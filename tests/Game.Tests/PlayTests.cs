@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Threading;
 using Arbor;
+using Cysharp.Threading.Tasks;
 using Example;
 using MomottoCrash;
 using MornBeat;
@@ -106,6 +107,9 @@ namespace Game.Tests
             Assert.Equal("End", fsm.currentState.name);
             Assert.Equal((6, 0, 0, 0), (notes.PerfectCount, notes.GoodCount, notes.BadCount, notes.MissCount));
             Assert.Equal((6, notes.MaxScore), (combo(), score()));
+            // Each auto press and kick was let go after its 0.1 s window.
+            var input = Host.Get<GameInputCalculator>(logic, "_input");
+            Assert.False(input.Pressing || input.PressEnd || input.Kicking || input.KickEnd);
         }
 
         [Theory]
@@ -228,6 +232,21 @@ namespace Game.Tests
             var pool = Host.Get<NoteObjectPool>(Scope, "_noteObjectPool");
             foreach (var queue in new[] { "_catPoolDaiaQueue", "_catPoolHikaruQueue", "_catPoolSeikaQueue" })
                 Assert.Equal(3, Host.Get<Queue<NoteObject>>(pool, queue).Count);
+        }
+
+        [Fact]
+        public void PooledNoteFadesAgainWhenItCrashesASecondTime()
+        {
+            Play(TwoNotes, out _, out _);
+            var note = Host.Get<NoteObjectPool>(Scope, "_noteObjectPool").RentSoulA();
+            var death = Host.Get<SpriteRenderer>(note, "_deathRenderer");
+            var crash = note.CrashAsync(CancellationToken.None);
+            EngineLoop.TickUntil(() => crash.IsCompleted, 100);
+            Assert.Equal(0f, death.color.a);
+
+            note.CrashAsync(CancellationToken.None).Forget();
+            for (var i = 0; i < 21; i++) EngineLoop.Tick();
+            Assert.InRange(death.color.a, 0.4f, 0.6f);
         }
 
         [Fact]
