@@ -220,6 +220,8 @@ namespace MomottoCrash
             var copy = affinity.MakeCopy();
 
             // すでにレベルが最大に達しているか
+            _preLevel = affinity.Level;
+            _preMidLevel = affinity.MidLevel;
             if (CheckMaxLevelAndPoint())
             {
                 _preLevel = affinity.Level;
@@ -439,6 +441,7 @@ namespace MomottoCrash
                             // The gauge is reset for the new level's segment size.
                             _affinitySlider.value = 0;
                             _currentLevel++;
+                            _currentMidLevel = 1;
                             _levelText.text = _currentLevel.ToString();
                             _affinitySlider.maxValue =
                                 (_levelConfig.GetRequiredMidLevelPointsForLevel(_currentLevel)) *

@@ -19,7 +19,7 @@ namespace MomottoCrash
             {
                 get
                 {
-                    if (_videoPlayer)
+                    if (_videoPlayer && _videoPlayer.clip != null)
                     {
                         // ゴール判定（isPlaying が false かつ frame>0）を優先的に進捗=1へ
                         if (_videoPlayer.frame > 0 && !_videoPlayer.isPlaying)
@@ -28,7 +28,8 @@ namespace MomottoCrash
                         // 通常は frame / frameCount
                         return Mathf.Clamp01(_videoPlayer.frame / (float)_videoPlayer.frameCount);
                     }
-                    // With no player assigned, the process reports itself complete at once.
+                    // With no player assigned, or no clip to play, the process reports itself
+                    // complete at once.
                     return 1.0f;
                 }
             }
@@ -69,8 +70,9 @@ namespace MomottoCrash
                 }
                 else
                 {
-                    // Without any clip, playback never starts. Frame stays 0, so Progress depends
-                    // on frameCount.
+                    // Without any clip, playback never starts; the player's clip is cleared so
+                    // Progress reports completion.
+                    _videoPlayer.clip = null;
                     Debug.LogWarning("再生可能な動画が見つかりませんでした！");
                 }
             }

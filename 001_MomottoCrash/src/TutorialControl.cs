@@ -338,6 +338,7 @@ namespace MomottoCrash
 			    }
 			    else
 			    {
+				    this._centerImage.enabled = false;
 				    this._centerText.alignment  = TextAlignmentOptions.Center;
 				    this._centerText.transform.localPosition = new Vector3(0, 0, 0);
 			    }

@@ -101,6 +101,29 @@ namespace Game.Tests
             Assert.Equal(needTitleCall && !isTitleCall, holder.NeedTitleCall);
         }
 
+        [Theory]
+        [InlineData(1, true)]
+        [InlineData(2, false)]
+        public void J17_OpeningMovieOfAReachedLevelPlaysToItsEnd(int level, bool plays)
+        {
+            Host.NewWorld();
+            Host.BootRoot();
+            var fsm = Host.Scene<MenuLifetimeScope>(out var scene, typeof(MomottoPlayRandomVideoProcess));
+            var process = fsm.states[0].behaviours[0];
+            Host.Link(process, "_next", fsm.AddState("Next"));
+            SceneBlanks.Fill(scene);
+            var movie = new VideoClip { frameCount = 30 };
+            var config = Host.Get<CharacterAffinityPointConfig>(process, "_characterAffinityPointConfig");
+            config.OpMovieHikaru.Add(new CharacterAffinityPointConfig.RewardOpeningMovie { level = level, clip = movie });
+            var video = Host.Get<VideoPlayer>(process, "_videoPlayer");
+
+            // The 1 s movie of a level the character has reached plays to its end; with none the process ends at once.
+            var frames = 0;
+            Assert.True(EngineLoop.TickUntil(() => ++frames > 0 && fsm.currentState?.name == "Next", 90));
+            Assert.InRange(frames, plays ? 60 : 1, plays ? 64 : 3);
+            Assert.Same(plays ? movie : null, video.clip);
+        }
+
         [Fact]
         public void J17_EndStateWaitsForTheFade()
         {

@@ -305,17 +305,19 @@ namespace Game.Tests
 
         /// <summary>
         /// Max level 3, three milestones, 100 points a milestone on level 1 and 200 from level 2, two pieces a
-        /// milestone: the saved result, the presses the state takes to leave and the level label at the end.
+        /// milestone: the saved result, the presses the state takes to leave, the level label and the milestones
+        /// drawn as passed at the end.
         /// </summary>
         [Theory]
-        [InlineData(1, 1, 0, 250, MusicClearType.Clear, 2, 1, 0, 4, 1, "2")] // last milestone: next level, rest dropped
-        [InlineData(2, 1, 0, 250, MusicClearType.Clear, 2, 2, 50, 2, 2, "2")] // the level's own threshold
-        [InlineData(1, 1, 95, 500, MusicClearType.Failed, 1, 2, 5, 2, 2, "1")] // failed with D adds 10 only
-        [InlineData(3, 2, 0, 500, MusicClearType.Clear, 3, 3, 0, 2, 1, "3")] // the max level holds
-        [InlineData(3, 3, 0, 500, MusicClearType.Clear, 3, 3, 0, 0, 1, "3")] // already at max: nothing added
-        [InlineData(2, 3, 40, 100, MusicClearType.Clear, 3, 1, 100, 0, 1, "3")] // full milestones below max: level up first
+        [InlineData(1, 1, 0, 250, MusicClearType.Clear, 2, 1, 0, 4, 1, "2", 0)] // last milestone: next level, rest dropped
+        [InlineData(2, 1, 0, 250, MusicClearType.Clear, 2, 2, 50, 2, 2, "2", 1)] // the level's own threshold
+        [InlineData(1, 1, 95, 500, MusicClearType.Failed, 1, 2, 5, 2, 2, "1", 1)] // failed with D adds 10 only
+        [InlineData(3, 2, 0, 500, MusicClearType.Clear, 3, 3, 0, 2, 1, "3", 1)] // the max level holds
+        [InlineData(3, 3, 0, 500, MusicClearType.Clear, 3, 3, 0, 0, 1, "3", 2)] // already at max: nothing added
+        [InlineData(2, 3, 40, 100, MusicClearType.Clear, 3, 1, 100, 0, 1, "3", 0)] // full milestones below max: level up first
+        [InlineData(1, 2, 0, 100, MusicClearType.Clear, 2, 1, 0, 2, 1, "2", 0)] // a milestone, then the next level
         public void AffinityPointsBecomeMilestonesAndLevels(int level, int mid, int point, int add, MusicClearType clear,
-            int newLevel, int newMid, int newPoint, int pieces, int presses, string label)
+            int newLevel, int newMid, int newPoint, int pieces, int presses, string label, int passed)
         {
             var a = AffinityScreen(level, mid, point, add, clear);
 
@@ -325,6 +327,8 @@ namespace Game.Tests
             var saved = file.GetCharacterAffinity("Daia");
             Assert.Equal((newLevel, newMid, newPoint, pieces), (saved.Level, saved.MidLevel, saved.Point, saved.HavePeaceCount));
             Assert.Equal(label, Host.Get<TextMeshProUGUI>(a.Controller, "_levelText").text);
+            var cells = Host.Get<CharacterAffinityController.MidLevelUI[]>(a.Controller, "_midLevelUIs").Select(u => u.midLevelCell);
+            Assert.Equal(passed, cells.Count(c => c.color.a == 0.5f)); // milestones drawn as passed
         }
 
         private sealed record Affinity(ArborFSM Fsm, CharacterAffinityController Controller);

@@ -4,6 +4,7 @@ using MomottoCrash;
 using MornLocalize;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -29,7 +30,8 @@ namespace Game.Tests
                 Host.Set(tutorial, "_logScript", new TextAsset("1020102010201020\n00000000 00000000\n1020"));
                 var sheet = ScriptableObject.CreateInstance<MomocraTextSheet>();
                 sheet.sheets.Add(new MomocraTextSheet.Sheet());
-                sheet.sheets[0].list.AddRange(clips.Select((_, i) => new MomocraTextSheet.Param { jp = $"k{i}", face = -1 }));
+                sheet.sheets[0].list.AddRange(clips.Select((_, i) => new MomocraTextSheet.Param { jp = $"k{i}", face = i == 0 ? 0 : -1 }));
+                Host.Set(tutorial, "_faceDaia", new[] { new Sprite() });
                 Host.Set(tutorial, "_sheet", sheet);
                 var voices = ScriptableObject.CreateInstance<TutorialVoiceSet>();
                 voices.Voice = clips;
@@ -42,12 +44,17 @@ namespace Game.Tests
             var text = Host.Get<TextMeshProUGUI>(tutorial, "_centerText");
             var guide = Host.Get<GameObject>(tutorial, "_centerGuide").transform;
             var voice = Host.Get<AudioSource>(tutorial, "_voiceSource");
+            var face = Host.Get<Image>(tutorial, "_centerImage");
 
             PlayTests.At(0.2);
             Assert.Equal(("line0", 8.25f), (text.text, guide.localPosition.y));
             Assert.Equal(clips[0], voice.OneShots.Last().clip);
+            Assert.True(face.enabled);
             PlayTests.At(0.4);
             Assert.Equal(-18.25f, guide.localPosition.y);
+            PlayTests.At(0.6);
+            Assert.Equal("line1", text.text);
+            Assert.False(face.enabled); // line 1 has no portrait
             PlayTests.At(1.6);
             Assert.Equal("line3", text.text);
 
