@@ -243,6 +243,11 @@ namespace MomottoCrash
         /// </summary>
         public void SendSettingsData(float bgm, float movie, float se, float voice)
         {
+            if (!CheckInitialized())
+            {
+                return;
+            }
+
             var data = _saveManager.Current;
             try
             {

@@ -38,12 +38,13 @@ namespace MomottoCrash
 
         public override void OnStateUpdate()
         {
-            // There is no early return after the option transition, so submit or cancel in the
-            // same frame can still fire a second Transition.
+            // The option transition ends the frame, so submit or cancel in the same frame cannot
+            // fire a second Transition.
             if (_option.action.WasPerformedThisFrame())
             {
                 _seSource.Play(MornUGUIGlobal.I.ButtonCursorClip);
                 Transition(_goOption);
+                return;
             }
 
             // Tutorial songs keep their difficulty fixed, so up and down are ignored for them.

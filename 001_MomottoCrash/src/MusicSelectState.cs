@@ -207,7 +207,7 @@ namespace MomottoCrash
                         isUnlocked);
                 }
 
-                _curRow.SetDifficultyAndScore(_saveHolder.SelectedDifficulty, level, score, color, isUnlocked);
+                _curRow.SetDifficultyAndScore(_saveHolder.SelectedDifficulty, level, score, color, true);
                 _curRow.SetClearType(clearType, clearTypeSprite);
                 _curRow.SetRank(rank);
                 var sound = MornSoundSourceCtrl.I.GetSource(_sourceType);
@@ -437,9 +437,9 @@ namespace MomottoCrash
         {
             if (MornUGUIGlobal.I.InputSubmit.WasPerformedThisFrame())
             {
-                // Reads LatestMusic, not _musicMemos[_index]. In free mode UpdateRow keeps these
-                // equal through SetMusic.
-                if (!_saveHolder.LatestMusic.isTutorial)
+                // Reads _musicMemos[_index] like the unlock check: during a scroll UpdateRow sets
+                // LatestMusic to it only when the scroll ends.
+                if (!_musicMemos[_index].isTutorial)
                 {
                     if ((_saveManager.Current.IsUnlocked(_musicMemos[_index]) || _saveHolder.IsStoryMode || _musicMemos[_index].isDbg))
                     {

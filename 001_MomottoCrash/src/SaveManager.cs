@@ -169,11 +169,11 @@ namespace MomottoCrash
         }
 
         /// <summary>
-        /// Uses _current directly, so Current must have been read first or this throws.
+        /// Reading Current loads the save first if nothing has read it yet.
         /// </summary>
         public void ResetStoryData()
         {
-            _current.SaveFlagList.Clear();
+            Current.SaveFlagList.Clear();
             _current.MapData = new  SaveData_Map();
             Save();
         }

@@ -25,6 +25,7 @@ namespace MomottoCrash
         public virtual async UniTask InAsync(CancellationToken ct)
         {
             _cts?.Cancel();
+            _cts?.Dispose();
             _cts = CancellationTokenSource.CreateLinkedTokenSource(ct);
             _canvasGroup.interactable = true;
 
@@ -40,6 +41,7 @@ namespace MomottoCrash
             _canvasGroup.interactable = false;
             
             _cts?.Cancel();
+            _cts?.Dispose();
             _cts = CancellationTokenSource.CreateLinkedTokenSource(ct);
 
             Animator.SetTrigger(_out);

@@ -25,6 +25,8 @@ namespace MomottoCrash
 
 		private Vector2 _scoreOriginScale;
 
+		private int _subtitleCount;
+
 		private void Start()
 		{
 			this._scoreOriginScale = this._scoreParent.localScale;
@@ -36,18 +38,20 @@ namespace MomottoCrash
 					this._scoreParent.gameObject.SetActive(x > 0);
 					this._scoreText.Set(x);
 
-					// Killing the previous punch keeps fast score changes from stacking scale
-					// changes on the parent.
-					this._scoreParent.DOKill();
+					// Completing the previous punch returns the parent to its scale, so fast score
+					// changes do not stack scale changes on it.
+					this._scoreParent.DOKill(true);
 					this._scoreParent.DOPunchScale(this._scoreOriginScale * 0.05f, 0.05f, 10);
 				}).AddTo(this);
 
 			this._gameLogic.OnShowSubtitle
 				.Subscribe(async x =>
 				{
+					// Only the latest subtitle's timer clears the text.
+					var count = ++this._subtitleCount;
 					this._subtitle.text = x.text;
 					await UniTask.Delay(TimeSpan.FromSeconds(x.duration));
-					this._subtitle.text = string.Empty;
+					if (count == this._subtitleCount) this._subtitle.text = string.Empty;
 				}).AddTo(this);
 		}
 	}

@@ -33,7 +33,7 @@ namespace MomottoCrash
 					this._scoreParent.gameObject.SetActive(x > 0);
 					this._scoreText.Set(x);
 
-					this._scoreParent.DOKill();
+					this._scoreParent.DOKill(true);
 					this._scoreParent.DOPunchScale(this._scoreOriginScale * 0.05f, 0.05f, 10);
 				}).AddTo(this);
 		}

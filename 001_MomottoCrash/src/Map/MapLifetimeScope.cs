@@ -374,9 +374,9 @@ namespace MomottoCrash.Map
             }
             else
             {
-                // No newly opened neighbour means no road from this step; the 2 s wait roughly
-                // matches the other branch's timing.
-                _roadScaler.localScale = new Vector3(0,1,1);
+                // No newly opened neighbour: the road shows as ClearImmediate would show it; the
+                // 2 s wait roughly matches the other branch's timing.
+                _roadScaler.localScale = CanShowRoad() ? Vector3.one : new Vector3(0,1,1);
                 await UniTask.Delay(TimeSpan.FromSeconds(2), cancellationToken: destroyCancellationToken);
             }
 
