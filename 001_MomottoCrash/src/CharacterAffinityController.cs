@@ -224,8 +224,6 @@ namespace MomottoCrash
             _preMidLevel = affinity.MidLevel;
             if (CheckMaxLevelAndPoint())
             {
-                _preLevel = affinity.Level;
-                _preMidLevel = affinity.MidLevel;
                 _prePoint = affinity.Point;
                 _newLevel = affinity.Level;
                 _newMidLevel = affinity.MidLevel;
@@ -294,8 +292,6 @@ namespace MomottoCrash
             _saveManager.Current.RegisterCharacterAffinity(copy);
             _saveManager.Save();
 
-            _preLevel = affinity.Level;
-            _preMidLevel = affinity.MidLevel;
             _prePoint = affinity.Point;
             _newLevel = copy.Level;
             _newMidLevel = copy.MidLevel;
