@@ -14,7 +14,7 @@ namespace Game.Tests
     public class BootTests
     {
         [Fact]
-        public void J1_RootScopeBootsTheAppServices()
+        public void RootScopeBootsTheAppServices()
         {
             Host.NewWorld();
             var root = Host.BootRoot();
@@ -39,7 +39,7 @@ namespace Game.Tests
         [Theory]
         [InlineData(false, "jp")]
         [InlineData(true, "ko")]
-        public void J2_InitializeStatePicksTheFirstRunLanguage(bool confirmed, string expected)
+        public void InitializeStatePicksTheFirstRunLanguage(bool confirmed, string expected)
         {
             Host.NewWorld();
             Application.systemLanguage = SystemLanguage.Japanese;
@@ -64,7 +64,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J3_SaveFileRoundTripsAndResets()
+        public void SaveFileRoundTripsAndResets()
         {
             Host.NewWorld();
             var save = Host.Resolve<SaveManager>(Host.BootRoot());
@@ -98,7 +98,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J4_FlagsThroughTheRootContainer()
+        public void FlagsThroughTheRootContainer()
         {
             Host.NewWorld();
             var root = Host.BootRoot();

@@ -75,7 +75,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J33_CutScenePlaysSubtitlesSkipsChaptersAndRunsItsCallback()
+        public void CutScenePlaysSubtitlesSkipsChaptersAndRunsItsCallback()
         {
             var (root, fsm, controller, video) = CutScene();
             var set = Add<CutSceneSetState>(fsm);
@@ -143,7 +143,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J34_StorySequenceShowsTextWaitsItsFramesPlaysItsClipsAndSkipsOnSubmit()
+        public void StorySequenceShowsTextWaitsItsFramesPlaysItsClipsAndSkipsOnSubmit()
         {
             Host.NewWorld();
             var root = Host.BootRoot();

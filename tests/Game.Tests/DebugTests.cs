@@ -14,7 +14,7 @@ namespace Game.Tests
     public class DebugTests
     {
         [Fact]
-        public void J40_DebugKeysOpenTheWindowAndAWrongKeyStartsOver()
+        public void DebugKeysOpenTheWindowAndAWrongKeyStartsOver()
         {
             Host.NewWorld();
             var ui = Host.Get<MornDebugUI>(Host.BootRoot(), "_mornDebugUI");
@@ -26,7 +26,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J40_SaveCopiedThroughTheWindowIsRestoredAndTheGameQuits()
+        public void SaveCopiedThroughTheWindowIsRestoredAndTheGameQuits()
         {
             Host.NewWorld();
             var root = Host.BootRoot();
@@ -62,7 +62,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J40_GameEntriesToggleAutoPlayAndSkipTheSong()
+        public void GameEntriesToggleAutoPlayAndSkipTheSong()
         {
             var fsm = PlayTests.Play(PlayTests.TwoNotes, out _, out _);
             var ui = Host.Get<MornDebugUI>(PlayTests.Root, "_mornDebugUI");
@@ -80,7 +80,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J40_ResetPlayerDataNeedsBothActionsInOneFrame()
+        public void ResetPlayerDataNeedsBothActionsInOneFrame()
         {
             Host.NewWorld();
             var save = Host.Resolve<SaveManager>(Host.BootRoot());
@@ -108,7 +108,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J41_ExporterWritesSixthsBetweenMarkersFromTheTimeline()
+        public void ExporterWritesSixthsBetweenMarkersFromTheTimeline()
         {
             Host.NewWorld();
             var exporter = new GameObject("Exporter").AddComponent<GameTimelineBeatExporter>();
@@ -126,7 +126,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J41_SoundTesterPlaysOnEveryBeat()
+        public void SoundTesterPlaysOnEveryBeat()
         {
             Host.NewWorld();
             var beat = Host.Resolve<MornBeatControllerMono>(Host.BootRoot());

@@ -132,7 +132,7 @@ namespace Game.Tests
         [InlineData(true, false, false, "None", null)]
         [InlineData(true, true, false, "CutScene", "020_Map")]
         [InlineData(true, true, true, "CutScene", "000_Logo")]
-        public void J28_MapEntryPlaysTheOpeningOrClearCutSceneAndUnlocksAchievements(bool opSeen, bool cleared, bool last,
+        public void MapEntryPlaysTheOpeningOrClearCutSceneAndUnlocksAchievements(bool opSeen, bool cleared, bool last,
             string state, string loads)
         {
             var m = MapScene();
@@ -167,7 +167,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J29_MapRestoresTheStepsRevealsNewOnesAndFocusesTheLastCharacter()
+        public void MapRestoresTheStepsRevealsNewOnesAndFocusesTheLastCharacter()
         {
             var m = MapScene();
             var init = m.State("Init", m.Add<MapInitialState>(), m.Add<MapClearState>());
@@ -241,7 +241,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J30_MapCharacterMovesAlongOpenDirectionsIdlesAndChanges()
+        public void MapCharacterMovesAlongOpenDirectionsIdlesAndChanges()
         {
             var m = MapScene(3);
             var (_, daia) = Focus(m);
@@ -299,7 +299,7 @@ namespace Game.Tests
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
-        public void J31_SubmitSetsTheRunAndTheCutSceneThatLoadsTheMenu(bool destroyMode)
+        public void SubmitSetsTheRunAndTheCutSceneThatLoadsTheMenu(bool destroyMode)
         {
             var m = MapScene();
             var (seika, daia) = Focus(m);
@@ -340,7 +340,7 @@ namespace Game.Tests
         [InlineData(true, false, "Question")]
         [InlineData(true, true, "Normal")]
         [InlineData(false, false, "Normal")]
-        public void J32_MovingOntoAnUnseenTutorialAsksItsQuestionAndSetsTheTutorialSong(bool tutorial, bool read, string branchTo)
+        public void MovingOntoAnUnseenTutorialAsksItsQuestionAndSetsTheTutorialSong(bool tutorial, bool read, string branchTo)
         {
             var m = MapScene();
             var (_, daia) = Focus(m);

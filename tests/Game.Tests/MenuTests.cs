@@ -16,7 +16,7 @@ namespace Game.Tests
     public class MenuTests
     {
         [Fact]
-        public void J17_MenuEntryFadesInPlaysTheTitleCallAndFadesOut()
+        public void MenuEntryFadesInPlaysTheTitleCallAndFadesOut()
         {
             Host.NewWorld();
             var root = Host.BootRoot();
@@ -56,7 +56,7 @@ namespace Game.Tests
         [InlineData(GameMode.FreePlay, "Music")]
         [InlineData(GameMode.Story, "Music")]
         [InlineData(GameMode.None, "Title")]
-        public void J17_EntrySkipsTheTitleInFreePlayAndStory(GameMode mode, string expected)
+        public void EntrySkipsTheTitleInFreePlayAndStory(GameMode mode, string expected)
         {
             Host.NewWorld();
             var root = Host.BootRoot();
@@ -76,7 +76,7 @@ namespace Game.Tests
         [InlineData(false, true)]
         [InlineData(true, true)]
         [InlineData(true, false)]
-        public void J17_RandomVoiceEndsWhenItsClipHasPlayed(bool isTitleCall, bool needTitleCall)
+        public void RandomVoiceEndsWhenItsClipHasPlayed(bool isTitleCall, bool needTitleCall)
         {
             Host.NewWorld();
             var root = Host.BootRoot();
@@ -104,7 +104,7 @@ namespace Game.Tests
         [Theory]
         [InlineData(1, true)]
         [InlineData(2, false)]
-        public void J17_OpeningMovieOfAReachedLevelPlaysToItsEnd(int level, bool plays)
+        public void OpeningMovieOfAReachedLevelPlaysToItsEnd(int level, bool plays)
         {
             Host.NewWorld();
             Host.BootRoot();
@@ -125,7 +125,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J17_EndStateWaitsForTheFade()
+        public void EndStateWaitsForTheFade()
         {
             Host.NewWorld();
             var root = Host.BootRoot();
@@ -144,7 +144,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J18_DownDownSubmitOpensThePanelGallery()
+        public void DownDownSubmitOpensThePanelGallery()
         {
             var (fsm, holder) = MainMenu(0);
 
@@ -159,7 +159,7 @@ namespace Game.Tests
         [Theory]
         [InlineData(0, "_up", "Story")]
         [InlineData(4, "_down", "Exit")]
-        public void J18_CursorStopsAtTheEnds(int restored, string key, string expected)
+        public void CursorStopsAtTheEnds(int restored, string key, string expected)
         {
             var (fsm, holder) = MainMenu(restored);
 
@@ -174,7 +174,7 @@ namespace Game.Tests
         [InlineData(GameMode.None, "None", "_freeBanner")]
         [InlineData(GameMode.Story, "Story", "_storyBanner")]
         [InlineData(GameMode.FreePlay, "FreePlay", "_freeBanner")]
-        public void J19_ModeIsSetBranchedAndBannered(GameMode mode, string expected, string banner)
+        public void ModeIsSetBranchedAndBannered(GameMode mode, string expected, string banner)
         {
             Host.NewWorld();
             var holder = Host.Resolve<OnePlaySaveHolder>(Host.BootRoot());

@@ -26,7 +26,7 @@ namespace Game.Tests
         private GameObject _scene;
 
         [Fact]
-        public void J24_OptionRowsApplyAndSaveAndClosingSendsTheSettings()
+        public void OptionRowsApplyAndSaveAndClosingSendsTheSettings()
         {
             var fsm = Menu(typeof(OptionState), typeof(OptionCloseState));
             var state = fsm.states[0].behaviours[0];
@@ -76,7 +76,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J25_KeyGuideTextsFollowTheScheme()
+        public void KeyGuideTextsFollowTheScheme()
         {
             var fsm = Menu(typeof(OptionButtonState));
             var page = TestScene.Child<Transform>(_scene, "ButtonPage").gameObject;
@@ -109,7 +109,7 @@ namespace Game.Tests
         [Theory]
         [InlineData(typeof(OptionLicenseState))]
         [InlineData(typeof(OptionCreditState))]
-        public void J26_LicenceAndCreditPagesStayWithinTheirEnds(Type type)
+        public void LicenceAndCreditPagesStayWithinTheirEnds(Type type)
         {
             var state = Menu(type).states[0].behaviours[0];
             var licence = type == typeof(OptionLicenseState);
@@ -136,7 +136,7 @@ namespace Game.Tests
         [InlineData("jp", 2, nameof(OptionOtherState), Guideline)]
         [InlineData("ko", 2, nameof(OptionOtherState), Guideline + "ko/")]
         [InlineData("fr", 2, nameof(OptionOtherState), Guideline + "en/")]
-        public void J26_OtherItemsTakeTheirLinksAndTheGuidelineOpensItsPage(string language, int downs, string expected, string url)
+        public void OtherItemsTakeTheirLinksAndTheGuidelineOpensItsPage(string language, int downs, string expected, string url)
         {
             var fsm = Menu(typeof(OptionOtherState));
             var state = fsm.states[0].behaviours[0];
@@ -166,7 +166,7 @@ namespace Game.Tests
         [Theory]
         [InlineData(OptionDeleteDataState.DeleteCategory.All)]
         [InlineData(OptionDeleteDataState.DeleteCategory.Story)]
-        public void J27_TenYesSubmitsDeleteTheCategory(OptionDeleteDataState.DeleteCategory category)
+        public void TenYesSubmitsDeleteTheCategory(OptionDeleteDataState.DeleteCategory category)
         {
             var fsm = DeleteDialog(category);
             var state = fsm.states[0].behaviours[0];
@@ -186,7 +186,7 @@ namespace Game.Tests
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
-        public void J27_NoAndCancelTakeThePreviousLink(bool cancel)
+        public void NoAndCancelTakeThePreviousLink(bool cancel)
         {
             var fsm = DeleteDialog(OptionDeleteDataState.DeleteCategory.All);
             var state = fsm.states[0].behaviours[0];

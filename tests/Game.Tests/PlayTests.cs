@@ -71,7 +71,7 @@ namespace Game.Tests
         private static List<T> Field<T>(object o, string name) => Host.Get<List<T>>(o, name);
 
         [Fact]
-        public void J8_PrepareTakesSongCharacterAndDifficultyFromTheHolder()
+        public void PrepareTakesSongCharacterAndDifficultyFromTheHolder()
         {
             var fsm = Play("1E", out _, out var notes, setup: (holder, music) =>
             {
@@ -94,7 +94,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J9_AutoPlayJudgesEveryNotePerfect()
+        public void AutoPlayJudgesEveryNotePerfect()
         {
             // Notes one tick apart: each auto press is judged once, with its own key.
             var fsm = Play("00000000 11210000 30004000 10000000 E", out var logic, out var notes, auto: true);
@@ -198,7 +198,7 @@ namespace Game.Tests
             Assert.Equal(0, Last(logic.OnComboChanged)());
         }
             [Fact]
-        public void J10_StoryEventsShowSubtitlesChangeCharactersAndPauseNotes()
+        public void StoryEventsShowSubtitlesChangeCharactersAndPauseNotes()
         {
             // Serif, then three DestroyChange ticks each followed by a cat; a press note inside P..R is not made.
             var fsm = Play("00000000 S0300004 D0300004 D0300004 P0100000 R0100000 D000E", out var logic, out var notes,
@@ -250,7 +250,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J11_PauseStopsTheBeatAndCountsDownToResume()
+        public void PauseStopsTheBeatAndCountsDownToResume()
         {
             var fsm = Play("00000000 10101010 10101010 E", out var logic, out var notes, auto: true);
             var combo = Last(logic.OnComboChanged);

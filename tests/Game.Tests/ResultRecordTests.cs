@@ -55,7 +55,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J12_MusicEndRecordsRanksAndSavesThePlay()
+        public void MusicEndRecordsRanksAndSavesThePlay()
         {
             var fsm = PlayTests.Play("00000000 10102000 E", out _, out _, auto: true, setup: (holder, _) =>
             {

@@ -17,7 +17,7 @@ namespace Game.Tests
 {
     public class ResultTests
     {
-        // ---- J13 after-game branching
+        // ---- after-game branching
 
         [Theory]
         [InlineData(typeof(GameModeBranchState), GameMode.None, false, false, MusicClearType.Clear, false, "_none")]
@@ -32,7 +32,7 @@ namespace Game.Tests
         [InlineData(typeof(ResultAffinityStateExit), GameMode.Story, false, false, MusicClearType.Failed, false, "_onStoryModeFailed")]
         [InlineData(typeof(ResultAffinityStateExit), GameMode.Story, false, false, MusicClearType.Failed, true, "_onStoryModeSuccess")]
         [InlineData(typeof(ResultAffinityStateExit), GameMode.Story, false, false, MusicClearType.Clear, false, "_onStoryModeSuccess")]
-        public void J13_BranchStatesTakeTheLinkTheHolderCallsFor(Type stateType, GameMode mode, bool tutorial,
+        public void BranchStatesTakeTheLinkTheHolderCallsFor(Type stateType, GameMode mode, bool tutorial,
             bool destroy, MusicClearType clear, bool forceSkip, string expected)
         {
             Host.NewWorld();
@@ -83,10 +83,10 @@ namespace Game.Tests
             Assert.Equal(restored ? null : song, holder.CachedMusic);
         }
 
-        // ---- J14 result screen
+        // ---- result screen
 
         [Fact]
-        public void J14_ResultScreenCountsUpShowsThePlayAndGoesBack()
+        public void ResultScreenCountsUpShowsThePlayAndGoesBack()
         {
             var s = ResultScreen(h =>
             {
@@ -279,10 +279,10 @@ namespace Game.Tests
             EngineLoop.Tick();
         }
 
-        // ---- J15 character affinity
+        // ---- character affinity
 
         [Fact]
-        public void J15_AffinityGainsAMilestoneThenFillsStepByStep()
+        public void AffinityGainsAMilestoneThenFillsStepByStep()
         {
             var a = AffinityScreen(1, 1, 0, 130);
 

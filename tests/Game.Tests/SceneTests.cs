@@ -32,7 +32,7 @@ namespace Game.Tests
         [InlineData(typeof(SettingLifetimeScope), typeof(SettingState), typeof(SettingUI), "backButton", "closeLink")]
         [InlineData(typeof(ChapterSelectLifetimeScope), typeof(ChapterSelectState), typeof(ChapterSelectUI), "closeButton", "closeLink")]
         [InlineData(typeof(ChapterSelectLifetimeScope), typeof(ChapterSelectState), typeof(ChapterSelectUI), "playButton", "playLink")]
-        public void J35_SceneStatesRouteTheirButtons(Type scope, Type stateType, Type uiType, string button, string link)
+        public void SceneStatesRouteTheirButtons(Type scope, Type stateType, Type uiType, string button, string link)
         {
             Host.NewWorld();
             Host.BootRoot();
@@ -83,7 +83,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J36_PanelGalleryShowsPiecesAndPages()
+        public void PanelGalleryShowsPiecesAndPages()
         {
             Host.NewWorld();
             var root = Host.BootRoot();
@@ -160,7 +160,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J37_DemoEndPlaysTheClipAndRoutesTheMenu()
+        public void DemoEndPlaysTheClipAndRoutesTheMenu()
         {
             Host.NewWorld();
             var root = Host.BootRoot();

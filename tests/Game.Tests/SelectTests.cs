@@ -24,7 +24,7 @@ namespace Game.Tests
         private AudioClip _ng;
 
         [Fact]
-        public void J20_RightPicksHikaruAndSubmitGoesOn()
+        public void RightPicksHikaruAndSubmitGoesOn()
         {
             var (fsm, controller) = CharacterScene(canSelectHikaru: true);
 
@@ -41,7 +41,7 @@ namespace Game.Tests
         [Theory]
         [InlineData(false, nameof(CharacterSelectState))]
         [InlineData(true, "Back")]
-        public void J20_BlockedCharacterPlaysNgAndCancelGoesBack(bool cancel, string expected)
+        public void BlockedCharacterPlaysNgAndCancelGoesBack(bool cancel, string expected)
         {
             var (fsm, _) = CharacterScene(canSelectHikaru: false);
 
@@ -53,7 +53,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J21_DownScrollsToTheNextSongAndSubmitGoesOn()
+        public void DownScrollsToTheNextSongAndSubmitGoesOn()
         {
             var (fsm, songs) = MusicScene(4);
             var select = fsm.states[0].behaviours[1];
@@ -73,7 +73,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J21_LockedSongShowsQuestionMarksAndRefusesSubmit()
+        public void LockedSongShowsQuestionMarksAndRefusesSubmit()
         {
             var (fsm, _) = MusicScene(3, locked: 0);
             var select = fsm.states[0].behaviours[1];
@@ -88,7 +88,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J21_LeftAndRightCycleTheDifficulty()
+        public void LeftAndRightCycleTheDifficulty()
         {
             var (fsm, _) = MusicScene(3);
 
@@ -106,7 +106,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J21_HoldingDownRepeatsAfterAQuarterSecond()
+        public void HoldingDownRepeatsAfterAQuarterSecond()
         {
             var (fsm, songs) = MusicScene(4);
             var down = Action(fsm, 0, "_down");
@@ -118,7 +118,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J21_OptionTakesItsLink()
+        public void OptionTakesItsLink()
         {
             var (fsm, _) = MusicScene(3);
 
@@ -128,7 +128,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J22_DifficultyStepsWithinEasyToHardThenGoes()
+        public void DifficultyStepsWithinEasyToHardThenGoes()
         {
             var (fsm, _) = MusicScene(3);
             TestScene.Press(MornUGUIGlobal.I.InputSubmit);
@@ -153,7 +153,7 @@ namespace Game.Tests
         [Theory]
         [InlineData(false, "_up")]
         [InlineData(true, "_down")]
-        public void J22_EasyIsTheTopAndTutorialsKeepTheirDifficulty(bool tutorial, string key)
+        public void EasyIsTheTopAndTutorialsKeepTheirDifficulty(bool tutorial, string key)
         {
             var (fsm, _) = MusicScene(3, tutorial: tutorial, start: "Difficulty");
 
@@ -163,7 +163,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J23_HighSpeedAndTimingChangeAndAreSaved()
+        public void HighSpeedAndTimingChangeAndAreSaved()
         {
             var fsm = OptionScene(out var items);
 
@@ -183,7 +183,7 @@ namespace Game.Tests
         [InlineData(Category.highspeed, 0.5f, "_left")]
         [InlineData(Category.timing, 2f, "_right")]
         [InlineData(Category.timing, -2f, "_left")]
-        public void J23_StepsPastTheLimitsAreRefused(Category category, float value, string key)
+        public void StepsPastTheLimitsAreRefused(Category category, float value, string key)
         {
             var fsm = OptionScene(out _);
             if (category == Category.timing)

@@ -15,7 +15,7 @@ namespace Game.Tests
     public class ServiceTests
     {
         [Fact]
-        public void J5_SharedChannelsPlayOnTheirSources()
+        public void SharedChannelsPlayOnTheirSources()
         {
             Host.NewWorld();
             var root = Host.BootRoot();
@@ -42,7 +42,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J5_PreloadWaitsForEveryClipThenUnloadMovesOn()
+        public void PreloadWaitsForEveryClipThenUnloadMovesOn()
         {
             Host.NewWorld();
             Host.BootRoot();
@@ -71,7 +71,7 @@ namespace Game.Tests
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
-        public void J6_AchievementsReachSteamOnlyWhenItInitialises(bool steamInits)
+        public void AchievementsReachSteamOnlyWhenItInitialises(bool steamInits)
         {
             Host.NewWorld();
             SteamAPI.InitSucceeds = steamInits;
@@ -87,7 +87,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J7_FirebaseKeepsTheUserIdCountsLaunchesAndSendsPlayData()
+        public void FirebaseKeepsTheUserIdCountsLaunchesAndSendsPlayData()
         {
             Host.NewWorld();
             var root = Host.BootRoot();

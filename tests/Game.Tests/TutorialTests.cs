@@ -17,7 +17,7 @@ namespace Game.Tests
         [InlineData(6, 4)]
         [InlineData(4, 5)]
         [InlineData(3, 6)]
-        public void J16_TutorialGuideOpensAndClosesOnItsTicks(int presses, int resultColumn)
+        public void TutorialGuideOpensAndClosesOnItsTicks(int presses, int resultColumn)
         {
             var clips = Enumerable.Range(0, 7).Select(i => new AudioClip { name = $"voice{i}" }).ToArray();
             TutorialControl tutorial = null;

@@ -16,7 +16,7 @@ namespace Game.Tests
     public class UiTests
     {
         [Fact]
-        public void J38_LanguageChangeSwapsTextFontAndShownObject()
+        public void LanguageChangeSwapsTextFontAndShownObject()
         {
             Host.NewWorld();
             var save = Host.Resolve<SaveManager>(Host.BootRoot()).Current;
@@ -62,7 +62,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J39_SelectionFeedbackAutoFocusDigitsAndAudioActions()
+        public void SelectionFeedbackAutoFocusDigitsAndAudioActions()
         {
             Host.NewWorld();
             Host.BootRoot();
