@@ -91,9 +91,9 @@ namespace MomottoCrash
         /// Kept so that the next hit can complete the previous mark's punch and fade before
         /// starting new ones.
         /// </summary>
-        private Tween _timingTween1;
-        private Tween _timingTween2;
-        private Tween _timingTween3;
+        private Tween _timingScaleTween;
+        private Tween _timingRotationTween;
+        private Tween _timingFadeTween;
 
         /// <summary>
         /// The per-character arrays must be non-empty for every character that can be selected; the
@@ -354,19 +354,19 @@ namespace MomottoCrash
 
             // Completing the previous tweens resets the last mark even when this hit returns early
             // and draws no new mark.
-            _timingTween1?.Complete();
-            _timingTween2?.Complete();
-            _timingTween3?.Complete();
+            _timingScaleTween?.Complete();
+            _timingRotationTween?.Complete();
+            _timingFadeTween?.Complete();
             if(uiType == TimingUIType.NekoStart)
             {
                 return;
             }
-            _timingTween1 = timingSprite.transform.DOPunchScale(Vector3.one * _powerScale, _powerDuration, _powerFrequency);
-            _timingTween2 = timingSprite.transform.DOPunchRotation(Vector3.one * _powerEuler, _powerDuration, _powerFrequency);
+            _timingScaleTween = timingSprite.transform.DOPunchScale(Vector3.one * _powerScale, _powerDuration, _powerFrequency);
+            _timingRotationTween = timingSprite.transform.DOPunchRotation(Vector3.one * _powerEuler, _powerDuration, _powerFrequency);
             // A zero-length fade sets full alpha instantly, so each mark always fades out from
             // fully visible.
             timingSprite.DOFade(1, 0);
-            _timingTween3 = timingSprite.DOFade(0f, 1f);
+            _timingFadeTween = timingSprite.DOFade(0f, 1f);
         }
     }
 }

@@ -122,13 +122,13 @@ namespace MomottoCrash
 
         public async UniTask StartAsync(CancellationToken ct)
         {
-            int[] milestoneList = { 5 };
+            int[] milestoneList = { GameConstants.COMBO_MILESTONE_FIRST };
 
             // Subscriptions live only as long as ct, so every session adds its own fresh set.
             _comboRp.Where(x => x > _maxCombo).Subscribe(x => { _maxCombo = x; }).AddTo(ct);
 
             // Combo voice and cut-in fire at 5 and at every multiple of 10.
-            _comboRp.Where(x => x > 0 && (milestoneList.Contains(x) || x % 10 == 0)).Subscribe(_ =>
+            _comboRp.Where(x => x > 0 && (milestoneList.Contains(x) || x % GameConstants.COMBO_MILESTONE_INTERVAL == 0)).Subscribe(_ =>
             {
                 _faceController.PlayComboVoice(_comboRp.Value);
                 _cutInController.Show5Combo();
@@ -356,12 +356,12 @@ namespace MomottoCrash
 
             if (_input.PressStart || _input.KickStart)
             {
-                var isMiss = false;
-                OnPressNotes(_input.PressStart, _input.KickStart, time, ct, out var isMiss1, out var anyPressed);
+                var isCatMiss = false;
+                OnPressNotes(_input.PressStart, _input.KickStart, time, ct, out var isNoteMiss, out var anyPressed);
                 // Cat notes are looked at only when no normal note lay inside the 0.15 s window,
                 // so one input never judges both kinds.
-                if (!anyPressed) OnPressCatNotes(_input.KickStart, time, ct, out isMiss);
-                if (isMiss1 || isMiss) Miss();
+                if (!anyPressed) OnPressCatNotes(_input.KickStart, time, ct, out isCatMiss);
+                if (isNoteMiss || isCatMiss) Miss();
             }
 
             // ノーツ破壊チェック
@@ -382,7 +382,7 @@ namespace MomottoCrash
         private void Miss()
         {
             _comboRp.Value = 0;
-            SetGauge(_gaugeBadValue);
+            AddGauge(_gaugeBadValue);
             _faceController.SetTiming(TimingType.Miss, TimingUIType.None);
             _cutInController.Miss(out var isGameOver);
             _faceController.PlayMissVoice();
@@ -398,7 +398,7 @@ namespace MomottoCrash
                 var dif = note.DifTime(time);
                 // Notes come in time order, so the first one at least 0.15 s away on either side
                 // stops the scan; a press outside that window judges nothing.
-                if (Mathf.Abs(dif) >= 0.15f)
+                if (Mathf.Abs(dif) >= Const.BadDif)
                 {
                     isMissTmp = false;
                     return GameLogicNotesHelper.CheckState.End;
@@ -420,8 +420,8 @@ namespace MomottoCrash
                 // Bands on the absolute offset: under 0.05 s is Perfect, under 0.1 s is Good,
                 // under 0.15 s is Bad. For example, an offset of -0.07 s is Good, worth 50 points
                 // and the Good gauge value.
-                if (Mathf.Abs(dif) < 0.05f) timingType = TimingType.Perfect;
-                else if (Mathf.Abs(dif) < 0.1f) timingType = TimingType.Good;
+                if (Mathf.Abs(dif) < Const.PerfectDif) timingType = TimingType.Perfect;
+                else if (Mathf.Abs(dif) < Const.GoodDif) timingType = TimingType.Good;
                 else
                 {
                     timingType = TimingType.Bad;
@@ -435,9 +435,9 @@ namespace MomottoCrash
                 _comboRp.Value++;
                 _scoreRp.Value += timingType switch
                 {
-                    TimingType.Perfect => 100,
-                    TimingType.Good => 50,
-                    TimingType.Bad => 0,
+                    TimingType.Perfect => Const.PerfectScore,
+                    TimingType.Good => Const.GoodScore,
+                    TimingType.Bad => Const.BadScore,
                     _ => 0
                 };
 
@@ -448,7 +448,7 @@ namespace MomottoCrash
                     TimingType.Bad => _gaugeBadValue,
                     _ => _gaugeBadValue
                 };
-                SetGauge(gaugeValue);
+                AddGauge(gaugeValue);
                 // Any hit clears every remain object left by earlier misses.
                 RemoveRemain(ct);
                 isMissTmp = false;
@@ -464,7 +464,7 @@ namespace MomottoCrash
             _noteHelper.CheckCatNotes(cat =>
             {
                 var dif = cat.DifTime(time);
-                if (Mathf.Abs(dif) >= 0.15f)
+                if (Mathf.Abs(dif) >= Const.BadDif)
                 {
                     isMissTmp = false;
                     return GameLogicNotesHelper.CheckState.End;
@@ -508,9 +508,9 @@ namespace MomottoCrash
                 // Notes more than 0.15 s ahead end the scan. Once a note is 0.15 s or more in the
                 // past it becomes a miss and the scan goes on, so several passed notes can be
                 // cleared in a single frame.
-                if (0.15f < dif) return GameLogicNotesHelper.CheckState.End;
+                if (Const.BadDif < dif) return GameLogicNotesHelper.CheckState.End;
                 // もしもミスなら
-                if (Mathf.Abs(dif) >= 0.15f && dif < 0)
+                if (Mathf.Abs(dif) >= Const.BadDif && dif < 0)
                 {
                     Miss();
                     note.PassedMiss(ct).Forget();
@@ -523,9 +523,9 @@ namespace MomottoCrash
             _noteHelper.CheckCatNotes(cat =>
             {
                 var dif = cat.DifTime(time);
-                if (0.15f < dif) return GameLogicNotesHelper.CheckState.End;
+                if (Const.BadDif < dif) return GameLogicNotesHelper.CheckState.End;
                 // もしもミスなら
-                if (Mathf.Abs(dif) >= 0.15f && dif < 0)
+                if (Mathf.Abs(dif) >= Const.BadDif && dif < 0)
                 {
                     Miss();
                     _sound.Play(_gameSettings.CatNg);
@@ -549,8 +549,7 @@ namespace MomottoCrash
             // gain of exactly 1. The gauge gain does not use the difficulty's Perfect value.
             if (_cachedCat.EndTime <= time)
             {
-                var charType = _gameService.CurrentCharacter;
-                switch (charType)
+                switch (_gameService.CurrentCharacter)
                 {
                     case CharacterType.Daia:
                         _sound.Play(_gameSettings.CatOk_Daia);
@@ -567,9 +566,9 @@ namespace MomottoCrash
                 _cachedCat.Press(TimingType.Perfect, ct).Forget(); // Perfectの猫としてたべた
                 _cachedCat = null;
                 _cutInController.Hide();
-                _scoreRp.Value += 100;
+                _scoreRp.Value += Const.PerfectScore;
                 _comboRp.Value++;
-                SetGauge(1); // 猫終了はゲージ+1
+                AddGauge(1); // 猫終了はゲージ+1
                 RemoveRemain(ct);
                 _girlController.Release();
                 return;
@@ -585,7 +584,7 @@ namespace MomottoCrash
             }
         }
 
-        private void SetGauge(int value)
+        private void AddGauge(int value)
         {
             // The gauge is clamped to 0..GaugeMaxValue after each change. Bad and miss gauge
             // values go through the same add, so they are expected to be zero or negative.
@@ -602,7 +601,7 @@ namespace MomottoCrash
 
             var list = noteType == NoteType.PressNote ? _remainSoulA : _remainSoulB;
             // Each key keeps at most 8 remain objects; misses past that add none.
-            if (list.Count >= 8) return;
+            if (list.Count >= GameConstants.MAX_REMAIN_SOULS) return;
 
             var remainObj = noteType == NoteType.PressNote
                 ? _noteObjectPool.RentSoulARemain()
@@ -614,9 +613,9 @@ namespace MomottoCrash
             for (var i = 0; i < 10; i++)
             {
                 var checkPos = _noteConverter.GetRemainPosition();
-                var f = new Func<NoteObject, bool>(x =>
-                    Vector3.Distance(x.transform.localPosition, checkPos) > 2.5f);
-                if (_remainSoulA.All(f) && _remainSoulB.All(f))
+                var isFarEnough = new Func<NoteObject, bool>(x =>
+                    Vector3.Distance(x.transform.localPosition, checkPos) > GameConstants.REMAIN_SOUL_DISTANCE_THRESHOLD);
+                if (_remainSoulA.All(isFarEnough) && _remainSoulB.All(isFarEnough))
                 {
                     target = checkPos;
                     break;

@@ -46,7 +46,7 @@ namespace MomottoCrash
         /// Each note, normal or cat, is worth 100; a chart with 40 notes and 5 cat notes gives
         /// 4500.
         /// </summary>
-        public int MaxScore => (_notesList.Count + _catNotesList.Count) * 100;
+        public int MaxScore => (_notesList.Count + _catNotesList.Count) * Const.PerfectScore;
 
         /// <summary>
         /// ティックのキャッシュ
@@ -69,7 +69,7 @@ namespace MomottoCrash
             var dictionary = _momottoBeatConverter.GetDictionary<BeatType>(score);
             // Starts from the chosen character; in story mode each DestroyChange tick advances
             // Daia to Hikaru to Seika and back to Daia.
-            var beatType = _gameService.CurrentCharacter;
+            var characterType = _gameService.CurrentCharacter;
             var isShuffle = false;
             // Relies on the dictionary yielding ticks in ascending order, since character changes
             // and pause spans are applied as the loop walks forward.
@@ -85,7 +85,7 @@ namespace MomottoCrash
                     if (kvp.Value.BeatActionType.HasFlagNoBoxing(BeatType.DestroyChange))
                     {
                         //キャラチェン
-                        beatType = beatType switch
+                        characterType = characterType switch
                         {
                             CharacterType.Daia => CharacterType.Hikaru,
                             CharacterType.Hikaru => CharacterType.Seika,
@@ -150,7 +150,7 @@ namespace MomottoCrash
                         // ネコノーツ
                         var catNotes = new CatNotes(time, endTime,
                             _gameSettings.DefaultNotesSpeed * _saveManager.Current.HighSpeedRate, NoteType.Cat,
-                            _noteObjectPool, _noteConverter, beatType);
+                            _noteObjectPool, _noteConverter, characterType);
                         _catNotesList.Add(catNotes);
                     }
                     else
@@ -171,7 +171,7 @@ namespace MomottoCrash
                         // Speed is the base note speed scaled by the player's saved high-speed
                         // rate.
                         var notes = new Notes(time, _gameSettings.DefaultNotesSpeed * _saveManager.Current.HighSpeedRate, noteType,
-                            _noteObjectPool, _noteConverter, beatType);
+                            _noteObjectPool, _noteConverter, characterType);
                         _notesList.Add(notes);
                     }
 

@@ -38,7 +38,7 @@ namespace MomottoCrash
                 DifficultyType.Easy => latestMusic.EasyMusicScore,
                 DifficultyType.Normal => latestMusic.NormalMusicScore,
                 DifficultyType.Hard => latestMusic.HardMusicScore,
-                _ => null as TextAsset
+                _ => null
             };
 
             

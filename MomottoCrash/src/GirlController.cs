@@ -59,7 +59,7 @@ namespace MomottoCrash
                                    CharacterType.Hikaru => _hikaru,
                                    _                    => _seika
                                };
-            var    standPrefab = character switch
+            var    stand = character switch
                                  {
                                      CharacterType.Daia   => _daiaStand.gameObject,
                                      CharacterType.Hikaru => _hikaruStand.gameObject,
@@ -83,7 +83,7 @@ namespace MomottoCrash
             }
 
             var prevStand = _stand;
-            _stand = standPrefab;
+            _stand = stand;
             if (prevStand == null)
             {
                 _stand.SetActive(true);

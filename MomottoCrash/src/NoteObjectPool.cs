@@ -53,15 +53,15 @@ namespace MomottoCrash
 
             for (var i = 0; i < 3; i++)
             {
-                var ob = Instantiate(_catPrefab_daia, _catParent);
-                ob.gameObject.SetActive(false);
-                _catPoolDaiaQueue.Enqueue(ob);
-                var ob2 = Instantiate(_catPrefab_seika, _catParent);
-                ob2.gameObject.SetActive(false);
-                _catPoolSeikaQueue.Enqueue(ob2);
-                var ob3 = Instantiate(_catPrefab_hikaru, _catParent);
-                ob3.gameObject.SetActive(false);
-                _catPoolHikaruQueue.Enqueue(ob3);
+                var daia = Instantiate(_catPrefab_daia, _catParent);
+                daia.gameObject.SetActive(false);
+                _catPoolDaiaQueue.Enqueue(daia);
+                var seika = Instantiate(_catPrefab_seika, _catParent);
+                seika.gameObject.SetActive(false);
+                _catPoolSeikaQueue.Enqueue(seika);
+                var hikaru = Instantiate(_catPrefab_hikaru, _catParent);
+                hikaru.gameObject.SetActive(false);
+                _catPoolHikaruQueue.Enqueue(hikaru);
             }
 
             for (var i = 0; i < 5; i++)
@@ -93,10 +93,10 @@ namespace MomottoCrash
                 return noteObject;
             }
 
-            var handleView = Instantiate(prefab, parent);
-            handleView.gameObject.SetActive(true);
-            handleView.transform.localScale = Vector3.one;
-            return handleView;
+            var newNoteObject = Instantiate(prefab, parent);
+            newNoteObject.gameObject.SetActive(true);
+            newNoteObject.transform.localScale = Vector3.one;
+            return newNoteObject;
         }
 
         public NoteObject RentSoulA()
