@@ -10,10 +10,10 @@ namespace MomottoCrash
     {
         private readonly IMornInput _input;
 
-        public bool UpPressed => _input.IsPressingAny("Up");
-        public bool DownPressed => _input.IsPressingAny("Down");
-        public bool LeftPressed => _input.IsPressingAny("Left");
-        public bool RightPressed => _input.IsPressingAny("Right");
+        public bool UpPressing => _input.IsPressingAny("Up");
+        public bool DownPressing => _input.IsPressingAny("Down");
+        public bool LeftPressing => _input.IsPressingAny("Left");
+        public bool RightPressing => _input.IsPressingAny("Right");
         public bool ChangePressed => _input.IsPressedAny("Change");
         public bool SubmitPressed => _input.IsPressedAny("Submit");
         public bool SubmitPressing => _input.IsPressingAny("Submit");

@@ -41,11 +41,11 @@ namespace MomottoCrash
             }
 
             // Achievements are unlocked again for every cleared step each time the map starts.
-            foreach (var s in _mapService.AllSteps)
+            foreach (var step in _mapService.AllSteps)
             {
-                if (s.IsCleared())
+                if (step.IsCleared())
                 {
-                    s.UnlockAchievement();
+                    step.UnlockAchievement();
                 }
             }
 

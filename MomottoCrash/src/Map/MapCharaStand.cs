@@ -39,24 +39,24 @@ namespace MomottoCrash.Map
 
         private void Update()
         {
-            var m = _mapService.CurrentChara.Value;
-            if (m == null) return;
+            var chara = _mapService.CurrentChara.Value;
+            if (chara == null) return;
 
             // Any type other than Daia or Seika falls back to Hikaru's objects.
-            var idle = m.CharaType switch
+            var idle = chara.CharaType switch
             {
                 CharacterType.Daia => _daiaIdle,
                 CharacterType.Seika => _seikaIdle,
                 _ => _hikaruIdle
             };
-            var wait = m.CharaType switch
+            var wait = chara.CharaType switch
             {
                 CharacterType.Daia => _daiaWait,
                 CharacterType.Seika => _seikaWait,
                 _ => _hikaruWait
             };
             // The pose is applied every frame, so NoInput takes effect without any event.
-            if (m.NoInput)
+            if (chara.NoInput)
             {
                 idle.SetActive(false);
                 wait.SetActive(true);

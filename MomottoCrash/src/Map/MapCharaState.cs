@@ -96,7 +96,7 @@ namespace MomottoCrash.Map
 
             // Only one direction is taken per frame, in the order up, down, left, right. A move
             // happens only if the current step allows that direction.
-            if (_input.UpPressed && _moveChara.CurrentStep.CanUp())
+            if (_input.UpPressing && _moveChara.CurrentStep.CanUp())
             {
                 _lastInputTime = Time.time;
                 _seSource.Play(_service.CharaMove);
@@ -104,7 +104,7 @@ namespace MomottoCrash.Map
                 _nextMoveTime = Time.time + _service.MoveTime;
                 UpdateUI();
             }
-            else if (_input.DownPressed && _moveChara.CurrentStep.CanDown())
+            else if (_input.DownPressing && _moveChara.CurrentStep.CanDown())
             {
                 _lastInputTime = Time.time;
                 _seSource.Play(_service.CharaMove);
@@ -112,7 +112,7 @@ namespace MomottoCrash.Map
                 _nextMoveTime = Time.time + _service.MoveTime;
                 UpdateUI();
             }
-            else if (_input.LeftPressed && _moveChara.CurrentStep.CanLeft())
+            else if (_input.LeftPressing && _moveChara.CurrentStep.CanLeft())
             {
                 _lastInputTime = Time.time;
                 _seSource.Play(_service.CharaMove);
@@ -120,7 +120,7 @@ namespace MomottoCrash.Map
                 _nextMoveTime = Time.time + _service.MoveTime;
                 UpdateUI();
             }
-            else if (_input.RightPressed && _moveChara.CurrentStep.CanRight())
+            else if (_input.RightPressing && _moveChara.CurrentStep.CanRight())
             {
                 _lastInputTime = Time.time;
                 _seSource.Play(_service.CharaMove);

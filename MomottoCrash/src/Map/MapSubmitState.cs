@@ -72,7 +72,7 @@ namespace MomottoCrash.Map
             // When the cut scene ends, the menu scene is loaded.
             _cutSceneService.SetCutSceneInfo(chara.CurrentStep.CutSceneInfo, () =>
             {
-                SceneManager.LoadScene((string)MornGlobal.MornGlobalBase<MornScene.MornSceneGlobal>.I.ToScene(_service.MenuScene));
+                SceneManager.LoadScene(MornGlobal.MornGlobalBase<MornScene.MornSceneGlobal>.I.ToScene(_service.MenuScene));
             });
 
             Transition(_nextState);
