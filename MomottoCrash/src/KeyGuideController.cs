@@ -21,11 +21,11 @@ namespace MomottoCrash
             var text = "";
             for (var i = 0; i < _settings.Length; i++)
             {
-                var s = _settings[i];
-                var iconToReturn = "";
-                foreach (var str in s.GetIcon(_input))
+                var setting = _settings[i];
+                var icons = "";
+                foreach (var str in setting.GetIcon(_input))
                 {
-                    iconToReturn += str;
+                    icons += str;
                 }
 
                 if (i != 0)
@@ -35,9 +35,9 @@ namespace MomottoCrash
                     text += "　";
                 } 
                 if(!_noText)
-                    text +=iconToReturn+"  "+ s._key.Get(_saveManager.Current.Language);
+                    text +=icons+"  "+ setting._key.Get(_saveManager.Current.Language);
                 else
-                    text += iconToReturn;
+                    text += icons;
             }
 
             _text.text =  text ;

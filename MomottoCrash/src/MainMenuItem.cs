@@ -34,8 +34,7 @@ namespace MomottoCrash
         {
             // The description text is resolved once here, using the language saved at startup; a
             // language change afterwards does not refresh it.
-            string getDescriptionString = localizeString.Get(_saveManager.Current.Language);
-            _modeDescription.text = getDescriptionString;
+            _modeDescription.text = localizeString.Get(_saveManager.Current.Language);
         }
         public void OnSubmit()
         {
@@ -49,7 +48,7 @@ namespace MomottoCrash
         /// </summary>
         public void OnSelect()
         {
-            _object.DOLocalMove(new Vector3(_positionSelect.x, _positionSelect.y, _positionSelect.z), 0.1f);
+            _object.DOLocalMove(_positionSelect, 0.1f);
             _base.sprite = _baseSelect;
             _modeName.sprite = _modeNameSelect;
             // Kills any running rotation first, so a repeated select does not stack a second
@@ -61,7 +60,7 @@ namespace MomottoCrash
         }
         public void OnDeselect()
         {
-            _object.DOLocalMove(new Vector3(_positionDeselect.x, _positionDeselect.y, _positionDeselect.z), 0.1f);
+            _object.DOLocalMove(_positionDeselect, 0.1f);
             _base.sprite = _baseDeselect;
             _modeName.sprite = _modeNameDeselect;
             // Stops the spin where it is; the icon keeps its current angle rather than snapping

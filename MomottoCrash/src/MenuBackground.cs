@@ -20,9 +20,9 @@ namespace MomottoCrash
         {
             // Option leaves the backgrounds exactly as they were for the previous menu.
             if (menuType == MenuType.Option) return;
-            TweenColorRawImage(_titleBg, (int)menuType < (int)MenuType.Title ? 0 : 1);
-            TweenColor(_characterSelectBg, (int)menuType < (int)MenuType.CharacterSelect ? 0 : 1);
-            TweenColor(_musicSelectBg, (int)menuType < (int)MenuType.MusicSelect ? 0 : 1);
+            TweenColorRawImage(_titleBg, menuType < MenuType.Title ? 0 : 1);
+            TweenColor(_characterSelectBg, menuType < MenuType.CharacterSelect ? 0 : 1);
+            TweenColor(_musicSelectBg, menuType < MenuType.MusicSelect ? 0 : 1);
         }
 
         /// <summary>

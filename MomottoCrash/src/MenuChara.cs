@@ -20,7 +20,7 @@ namespace MomottoCrash
         /// This is a duration in seconds, not a speed; it is public so other code can wait for the
         /// move to finish.
         /// </summary>
-        public const float MoveSpeed = 0.2f;
+        public const float MoveDuration = 0.2f;
         
         [SerializeField] private Image _selected;
         [SerializeField] private Image _deselected;
@@ -37,26 +37,26 @@ namespace MomottoCrash
             // Only the position tween is killed here, so a scale tween started a moment earlier
             // can still overlap the new one.
             transform.DOKill();
-            transform.DOLocalMove(aim, MoveSpeed);
+            transform.DOLocalMove(aim, MoveDuration);
         }
         public void DOCenter()
         {
             DOLocalPosition(_center);
-            transform.DOScale(FrontScale, MoveSpeed);
+            transform.DOScale(FrontScale, MoveDuration);
             _selected.gameObject.SetActive(true);
             _deselected.gameObject.SetActive(false);
         }
         public void DOLeft()
         {
             DOLocalPosition(_left);
-            transform.DOScale(BackScale, MoveSpeed);
+            transform.DOScale(BackScale, MoveDuration);
             _selected.gameObject.SetActive(false);
             _deselected.gameObject.SetActive(true);
         }
         public void DORight()
         {
             DOLocalPosition(_right);
-            transform.DOScale(BackScale, MoveSpeed);
+            transform.DOScale(BackScale, MoveDuration);
             _selected.gameObject.SetActive(false);
             _deselected.gameObject.SetActive(true);
         }

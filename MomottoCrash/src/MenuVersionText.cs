@@ -13,8 +13,7 @@ namespace MomottoCrash
         {
             // Replaces every occurrence of the placeholder; if the placeholder is absent, the text
             // is left unchanged.
-            var str = _text.text.Replace(_replaceWord, "Ver: " + Application.version);
-            _text.text = str;
+            _text.text = _text.text.Replace(_replaceWord, "Ver: " + Application.version);
         }
     }
 }

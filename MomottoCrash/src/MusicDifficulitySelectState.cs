@@ -61,7 +61,7 @@ namespace MomottoCrash
                     else
                     {
                         // Up steps one level easier: Hard becomes Normal, and Normal becomes Easy.
-                        var SelectedDifficulty = _saveHolder.SelectedDifficulty switch
+                        _saveHolder.SelectedDifficulty = _saveHolder.SelectedDifficulty switch
                         {
                             DifficultyType.Easy => DifficultyType.Hard,
                             DifficultyType.Normal => DifficultyType.Easy,
@@ -69,7 +69,6 @@ namespace MomottoCrash
                             _ => throw new ArgumentOutOfRangeException()
                         };
 
-                        _saveHolder.SelectedDifficulty = SelectedDifficulty;
                         // The new difficulty is written before the panels refresh, so they read
                         // the updated value.
                         _selectState.ChangeDifficulity();
@@ -86,7 +85,7 @@ namespace MomottoCrash
                     }
                     else
                     {
-                        var SelectedDifficulty = _saveHolder.SelectedDifficulty switch
+                        _saveHolder.SelectedDifficulty = _saveHolder.SelectedDifficulty switch
                         {
                             DifficultyType.Easy => DifficultyType.Normal,
                             DifficultyType.Normal => DifficultyType.Hard,
@@ -94,7 +93,6 @@ namespace MomottoCrash
                             _ => throw new ArgumentOutOfRangeException()
                         };
 
-                        _saveHolder.SelectedDifficulty = SelectedDifficulty;
                         _selectState.ChangeDifficulity();
                         _seSource.Play(MomottoGlobal.I.ButtonChangeClip);
                     }

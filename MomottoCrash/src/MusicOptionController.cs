@@ -30,8 +30,7 @@ namespace MomottoCrash
 
             _selectedIndex = 0;
 
-            var getDescriptionString = _items[_selectedIndex].OnSelect();
-            _description.text = getDescriptionString;
+            _description.text = _items[_selectedIndex].OnSelect();
         }
 
         public void OnCursorChange(bool isDown)
@@ -50,8 +49,7 @@ namespace MomottoCrash
             if (_selectedIndex >= _items.Length) _selectedIndex = _items.Length - 1;
             if (_selectedIndex < 0) _selectedIndex = 0;
 
-            var getDescriptionString = _items[_selectedIndex].OnSelect();
-            _description.text = getDescriptionString;
+            _description.text = _items[_selectedIndex].OnSelect();
         }
     }
 }

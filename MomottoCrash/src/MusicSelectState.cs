@@ -118,8 +118,7 @@ namespace MomottoCrash
             {
                 // In story mode only the music at _index is shown, and it is always treated as
                 // unlocked.
-                var centerIndex = _index;
-                var musicMemo = _musicMemos[centerIndex];
+                var musicMemo = _musicMemos[_index];
                 var language = _saveManager.Current.Language;
                 Sprite clearTypeSprite = null;
                 var result = _saveManager.Current.GetResult(musicMemo);
@@ -514,8 +513,8 @@ namespace MomottoCrash
             }
             // Holding a direction waits 0.25 s, then repeats every 0.1 s. The frame that arms the
             // repeat resets the timer, so the first repeat comes about 0.35 s after the press.
-            const float _holdDelay = 0.25f;
-            const float _repeatRate = 0.1f;
+            const float HoldDelay = 0.25f;
+            const float RepeatRate = 0.1f;
             //フリースタイルの時
             // 上ボタン処理
             if (_up.action.WasPerformedThisFrame())
@@ -531,12 +530,12 @@ namespace MomottoCrash
             else if (_up.action.IsPressed())
             {
                 _upHoldTime += Time.deltaTime;
-                if (!_canRepeatUp && _upHoldTime > _holdDelay)
+                if (!_canRepeatUp && _upHoldTime > HoldDelay)
                 {
                     _canRepeatUp = true;
                     _upHoldTime = 0f;
                 }
-                else if (_canRepeatUp && _upHoldTime > _repeatRate)
+                else if (_canRepeatUp && _upHoldTime > RepeatRate)
                 {
                     _upHoldTime = 0f;
                     _index = (_index - 1 + _musicMemos.Count) % _musicMemos.Count;
@@ -560,12 +559,12 @@ namespace MomottoCrash
             else if (_down.action.IsPressed())
             {
                 _downHoldTime += Time.deltaTime;
-                if (!_canRepeatDown && _downHoldTime > _holdDelay)
+                if (!_canRepeatDown && _downHoldTime > HoldDelay)
                 {
                     _canRepeatDown = true;
                     _downHoldTime = 0f;
                 }
-                else if (_canRepeatDown && _downHoldTime > _repeatRate)
+                else if (_canRepeatDown && _downHoldTime > RepeatRate)
                 {
                     _downHoldTime = 0f;
                     _index = (_index + 1) % _musicMemos.Count;
@@ -676,34 +675,34 @@ namespace MomottoCrash
                 {
                     rowIndex = 0;
                 }
-                var clearType2 = MusicClearType.NoPlay;
-                var result2 = _saveManager.Current.GetResult(_musicMemos[rowIndex]);
-                var isUnlocked2 = _saveManager.Current.IsUnlocked(_musicMemos[rowIndex]);
+                var rowClearType = MusicClearType.NoPlay;
+                var rowResult = _saveManager.Current.GetResult(_musicMemos[rowIndex]);
+                var rowIsUnlocked = _saveManager.Current.IsUnlocked(_musicMemos[rowIndex]);
                 switch (difficulity)
                 {
                     case DifficultyType.Easy:
-                        clearType2 = result2.Easy.ClearType;
+                        rowClearType = rowResult.Easy.ClearType;
                         level = _musicMemos[rowIndex].EasyDifficulity;
                         color = _colorEasy;
                         break;
                     case DifficultyType.Normal:
-                        clearType2 = result2.Normal.ClearType;
+                        rowClearType = rowResult.Normal.ClearType;
                         level = _musicMemos[rowIndex].NormalDifficulity;
                         color = _colorNormal;
                         break;
                     case DifficultyType.Hard:
-                        clearType2 = result2.Hard.ClearType;
+                        rowClearType = rowResult.Hard.ClearType;
                         level = _musicMemos[rowIndex].HardDifficulity;
                         color = _colorHard;
                         break;
                     case DifficultyType.VeryHard:
-                        clearType2 = result2.VeryHard.ClearType;
+                        rowClearType = rowResult.VeryHard.ClearType;
                         level = _musicMemos[rowIndex].VeryHardDifficulity;
                         color = _colorVeryHard;
                         break;
                 }
 
-                switch (clearType2)
+                switch (rowClearType)
                 {
                     case MusicClearType.NoPlay:
                         clearTypeSprite = _clearImage_NoPlay;
@@ -721,7 +720,7 @@ namespace MomottoCrash
                         clearTypeSprite = _clearImage_Perfect;
                         break;
                 }
-                _musicPanels[i].ChangeDifficulity(difficulity, level, color, clearTypeSprite, isUnlocked2);
+                _musicPanels[i].ChangeDifficulity(difficulity, level, color, clearTypeSprite, rowIsUnlocked);
             }
         }
     }
