@@ -18,10 +18,10 @@ namespace MomottoCrash
 
         public override void OnStateBegin()
         {
-            var bgm = Mathf.RoundToInt(_saveManager.Current.LoadVolume(_database.Bgm) * 10f);
-            var movie = Mathf.RoundToInt(_saveManager.Current.LoadVolume(_database.Movie) * 10f);
-            var se = Mathf.RoundToInt(_saveManager.Current.LoadVolume(_database.Se) * 10f);
-            var voice = Mathf.RoundToInt(_saveManager.Current.LoadVolume(_database.Voice) * 10f);
+            var bgm = Mathf.RoundToInt(_saveManager.Current.LoadVolume(_database.Bgm) * Const.VolumeLength);
+            var movie = Mathf.RoundToInt(_saveManager.Current.LoadVolume(_database.Movie) * Const.VolumeLength);
+            var se = Mathf.RoundToInt(_saveManager.Current.LoadVolume(_database.Se) * Const.VolumeLength);
+            var voice = Mathf.RoundToInt(_saveManager.Current.LoadVolume(_database.Voice) * Const.VolumeLength);
 
             // Analyticsを送信
             _firebaseService.SendSettingsData(bgm, movie, se, voice);

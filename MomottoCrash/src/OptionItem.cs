@@ -7,7 +7,7 @@ using VContainer;
 namespace MomottoCrash
 {
     /// <summary>
-    /// One adjustable row: it maps a bounded index 0.._idxMaxCount onto a saved setting and shows
+    /// One adjustable row: it maps a bounded index 0.._maxIdx onto a saved setting and shows
     /// that setting.
     /// </summary>
     public class OptionItem : MonoBehaviour
@@ -42,7 +42,7 @@ namespace MomottoCrash
         [Inject] private OptionDatabase _database;
 
         private int _currentIdx;
-        private int _idxMaxCount;
+        private int _maxIdx;
 
         [Inject] private SaveManager _saveManager;
 
@@ -84,13 +84,13 @@ namespace MomottoCrash
         public void OnValueChange(bool isUp)
         {
             //最大値時に上か、最小値時に下だったら何もしない
-            if (isUp && _currentIdx == _idxMaxCount || !isUp && _currentIdx == 0) return;
+            if (isUp && _currentIdx == _maxIdx || !isUp && _currentIdx == 0) return;
 
             if (isUp) _currentIdx++;
             else _currentIdx--;
 
             // Works as a guard when a loaded index lies outside the range.
-            _currentIdx = Mathf.Clamp(_currentIdx, 0, _idxMaxCount);
+            _currentIdx = Mathf.Clamp(_currentIdx, 0, _maxIdx);
 
             switch (_category)
             {
@@ -181,11 +181,11 @@ namespace MomottoCrash
                 case optionCategory.fullScreen:
                     // On is 0 and off is 1, giving a range of 0..1.
                     _currentIdx = _saveManager.Current.FullScreen ? 0 : 1;
-                    _idxMaxCount = 1;
+                    _maxIdx = 1;
                     break;
 
                 case optionCategory.resolution:
-                    _idxMaxCount = _database._resolution.Length - 1;
+                    _maxIdx = _database._resolution.Length - 1;
                     var resolution = _saveManager.Current.Resolution;
 
                     // When no entry matches, the index keeps its previous value, 0 at first.
@@ -200,23 +200,23 @@ namespace MomottoCrash
 
                 case optionCategory.volumeBGM:
                     // Rounds to the nearest step, e.g. a saved 0.66 becomes index 7.
-                    _currentIdx = Mathf.RoundToInt(_saveManager.Current.LoadVolume(_database.Bgm) * 10f);
-                    _idxMaxCount = 10;
+                    _currentIdx = Mathf.RoundToInt(_saveManager.Current.LoadVolume(_database.Bgm) * Const.VolumeLength);
+                    _maxIdx = Const.VolumeLength;
                     break;
                 case optionCategory.volumeMovie:
-                    _currentIdx = Mathf.RoundToInt(_saveManager.Current.LoadVolume(_database.Movie) * 10f);
-                    _idxMaxCount = 10;
+                    _currentIdx = Mathf.RoundToInt(_saveManager.Current.LoadVolume(_database.Movie) * Const.VolumeLength);
+                    _maxIdx = Const.VolumeLength;
                     break;
                 case optionCategory.volumeSE:
-                    _currentIdx = Mathf.RoundToInt(_saveManager.Current.LoadVolume(_database.Se) * 10f);
-                    _idxMaxCount = 10;
+                    _currentIdx = Mathf.RoundToInt(_saveManager.Current.LoadVolume(_database.Se) * Const.VolumeLength);
+                    _maxIdx = Const.VolumeLength;
                     break;
                 case optionCategory.volumeVoice:
-                    _currentIdx = Mathf.RoundToInt(_saveManager.Current.LoadVolume(_database.Voice) * 10f);
-                    _idxMaxCount = 10;
+                    _currentIdx = Mathf.RoundToInt(_saveManager.Current.LoadVolume(_database.Voice) * Const.VolumeLength);
+                    _maxIdx = Const.VolumeLength;
                     break;
                 case optionCategory.language:
-                    _idxMaxCount = _database._language.Length - 1;
+                    _maxIdx = _database._language.Length - 1;
                     var language = _saveManager.Current.Language;
 
                     // An unknown saved language leaves the index unchanged, as with resolution.
