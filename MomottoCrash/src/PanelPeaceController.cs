@@ -342,17 +342,17 @@ namespace MomottoCrash
         /// </summary>
         private int[] GenerateShuffledIndices(int count, int seed)
         {
-            var list = new int[count];
-            for (int i = 0; i < count; i++) list[i] = i;
+            var indices = new int[count];
+            for (int i = 0; i < count; i++) indices[i] = i;
 
             var rand = new System.Random(seed);
             for (int i = count - 1; i > 0; i--)
             {
                 int j = rand.Next(i + 1);
-                (list[i], list[j]) = (list[j], list[i]);
+                (indices[i], indices[j]) = (indices[j], indices[i]);
             }
 
-            return list;
+            return indices;
         }
 
         private int SeedsCount => PANELS_PER_PAGE;

@@ -122,39 +122,39 @@ namespace MomottoCrash
             
             
             
-            int _level;
+            int level;
             switch (_saveHolder.SelectedCharacter)
             {
                 case CharacterType.Daia:
-                    _level = _affinityController.CurrentLevel;
+                    level = _affinityController.CurrentLevel;
                     // CurrentLevel is 1-based here: level 1 picks _panelPeace[0], so each
                     // character's _panelPeace needs at least CurrentLevel entries, and level 0
                     // throws.
-                    _panelPeaceImage.sprite = _completeSprite[(int)CharacterType.Daia]._panelPeace[_level - 1];
-                    _affinityMapHeaderLevel.text = _level.ToString();
-                    _panelPeaceNumberText.text = _level.ToString();
+                    _panelPeaceImage.sprite = _completeSprite[(int)CharacterType.Daia]._panelPeace[level - 1];
+                    _affinityMapHeaderLevel.text = level.ToString();
+                    _panelPeaceNumberText.text = level.ToString();
                     break;
                 
                 case CharacterType.Hikaru:
-                    _level = _affinityController.CurrentLevel;
-                    _panelPeaceImage.sprite = _completeSprite[(int)CharacterType.Hikaru]._panelPeace[_level - 1];
-                    _affinityMapHeaderLevel.text = _level.ToString();
-                    _panelPeaceNumberText.text = _level.ToString();
+                    level = _affinityController.CurrentLevel;
+                    _panelPeaceImage.sprite = _completeSprite[(int)CharacterType.Hikaru]._panelPeace[level - 1];
+                    _affinityMapHeaderLevel.text = level.ToString();
+                    _panelPeaceNumberText.text = level.ToString();
                     break;
                 
                 case CharacterType.Seika:
-                    _level = _affinityController.CurrentLevel;
-                    _panelPeaceImage.sprite = _completeSprite[(int)CharacterType.Seika]._panelPeace[_level - 1];
-                    _affinityMapHeaderLevel.text = _level.ToString();
-                    _panelPeaceNumberText.text = _level.ToString();
+                    level = _affinityController.CurrentLevel;
+                    _panelPeaceImage.sprite = _completeSprite[(int)CharacterType.Seika]._panelPeace[level - 1];
+                    _affinityMapHeaderLevel.text = level.ToString();
+                    _panelPeaceNumberText.text = level.ToString();
                     break;
                 // A character with no case of its own uses Daia's piece sprites, matching the name
                 // fallback above.
                 default:
-                    _level = _affinityController.CurrentLevel;
-                    _panelPeaceImage.sprite = _completeSprite[(int)CharacterType.Daia]._panelPeace[_level - 1];
-                    _affinityMapHeaderLevel.text = _level.ToString();
-                    _panelPeaceNumberText.text = _level.ToString();
+                    level = _affinityController.CurrentLevel;
+                    _panelPeaceImage.sprite = _completeSprite[(int)CharacterType.Daia]._panelPeace[level - 1];
+                    _affinityMapHeaderLevel.text = level.ToString();
+                    _panelPeaceNumberText.text = level.ToString();
                     break;
             }
         }

@@ -8,14 +8,14 @@ namespace MomottoCrash.Credits
 {
     public class CreditState : StateBehaviour
     {
-        [Inject] private CreditUI settingUI;
+        [Inject] private CreditUI creditUI;
         [SerializeField] private StateLink closeLink;
 
         public override void OnStateBegin()
         {
             // Disposed through CancellationTokenOnEnd when the state ends, so re-entering the
             // state does not stack subscriptions.
-            settingUI.OnBackButtonClickAsObservable
+            creditUI.OnBackButtonClickAsObservable
                      .Subscribe(_ => Transition(closeLink))
                      .AddTo(CancellationTokenOnEnd);
         }

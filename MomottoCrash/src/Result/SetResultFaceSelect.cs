@@ -34,7 +34,7 @@ namespace MomottoCrash.Result
             _seika?.SetActive(_saveHolder.SelectedCharacter == CharacterType.Seika);
 
             var girlVoiceConfig = _voiceGetter.Get(_saveHolder.SelectedCharacter);
-            var commentKey = "";
+            var comment = "";
 
             // The great scream is the default. The failed result and the C–A clear ranks switch it
             // to the good scream.
@@ -47,7 +47,7 @@ namespace MomottoCrash.Result
                 case MusicClearType.Failed:
                     _seSource.clip = _screamGood;
                     _voiceSource.clip = girlVoiceConfig.ResultBad;
-                    commentKey = girlVoiceConfig.KeyResultBad.Get(_saveManager.Current.Language);
+                    comment = girlVoiceConfig.KeyResultBad.Get(_saveManager.Current.Language);
                     break;
                 case MusicClearType.Clear:
                     // Ranks C, B and A get the normal line. Every other rank gets the good line.
@@ -58,11 +58,11 @@ namespace MomottoCrash.Result
                         case MusicRank.A:
                             _voiceSource.clip = girlVoiceConfig.ResultNormal;
                             _seSource.clip = _screamGood;
-                            commentKey = girlVoiceConfig.KeyResultNormal.Get(_saveManager.Current.Language);
+                            comment = girlVoiceConfig.KeyResultNormal.Get(_saveManager.Current.Language);
                             break;
                         default:
                             _voiceSource.clip = girlVoiceConfig.ResultGood;
-                            commentKey = girlVoiceConfig.KeyResultGood.Get(_saveManager.Current.Language);
+                            comment = girlVoiceConfig.KeyResultGood.Get(_saveManager.Current.Language);
                             break;
                     }
 
@@ -74,19 +74,19 @@ namespace MomottoCrash.Result
                     {
                         case DifficultyType.Easy:
                             _voiceSource.clip = girlVoiceConfig.FullComboEasy;
-                            commentKey = girlVoiceConfig.KeyFullComboEasy.Get(_saveManager.Current.Language);
+                            comment = girlVoiceConfig.KeyFullComboEasy.Get(_saveManager.Current.Language);
                             break;
                         case DifficultyType.Normal:
                             _voiceSource.clip = girlVoiceConfig.FullComboNormal;
-                            commentKey = girlVoiceConfig.KeyFullComboNormal.Get(_saveManager.Current.Language);
+                            comment = girlVoiceConfig.KeyFullComboNormal.Get(_saveManager.Current.Language);
                             break;
                         case DifficultyType.Hard:
                             _voiceSource.clip = girlVoiceConfig.FullComboHard;
-                            commentKey = girlVoiceConfig.KeyFullComboHard.Get(_saveManager.Current.Language);
+                            comment = girlVoiceConfig.KeyFullComboHard.Get(_saveManager.Current.Language);
                             break;
                         case DifficultyType.VeryHard:
                             _voiceSource.clip = girlVoiceConfig.FullComboHard;
-                            commentKey = girlVoiceConfig.KeyFullComboHard.Get(_saveManager.Current.Language);
+                            comment = girlVoiceConfig.KeyFullComboHard.Get(_saveManager.Current.Language);
                             break;
                         default:
                             // A difficulty not listed here throws before anything plays.
@@ -101,19 +101,19 @@ namespace MomottoCrash.Result
                     {
                         case DifficultyType.Easy:
                             _voiceSource.clip = girlVoiceConfig.AllPerfectEasy;
-                            commentKey = girlVoiceConfig.KeyAllPerfectEasy.Get(_saveManager.Current.Language);
+                            comment = girlVoiceConfig.KeyAllPerfectEasy.Get(_saveManager.Current.Language);
                             break;
                         case DifficultyType.Normal:
                             _voiceSource.clip = girlVoiceConfig.AllPerfectNormal;
-                            commentKey = girlVoiceConfig.KeyAllPerfectNormal.Get(_saveManager.Current.Language);
+                            comment = girlVoiceConfig.KeyAllPerfectNormal.Get(_saveManager.Current.Language);
                             break;
                         case DifficultyType.Hard:
                             _voiceSource.clip = girlVoiceConfig.AllPerfectHard;
-                            commentKey = girlVoiceConfig.KeyAllPerfectHard.Get(_saveManager.Current.Language);
+                            comment = girlVoiceConfig.KeyAllPerfectHard.Get(_saveManager.Current.Language);
                             break;
                         case DifficultyType.VeryHard:
                             _voiceSource.clip = girlVoiceConfig.AllPerfectHard;
-                            commentKey = girlVoiceConfig.KeyAllPerfectHard.Get(_saveManager.Current.Language);
+                            comment = girlVoiceConfig.KeyAllPerfectHard.Get(_saveManager.Current.Language);
                             break;
                         default:
                             throw new ArgumentOutOfRangeException();
@@ -125,7 +125,7 @@ namespace MomottoCrash.Result
             _voiceSource.Play();
             _seSource.Play();
             // The comment is shown only after both sounds have started.
-            _resultInfo.ShowCharacterComment(commentKey);
+            _resultInfo.ShowCharacterComment(comment);
         }
     }
 }
