@@ -33,10 +33,10 @@ namespace MomottoCrash
         {
             try
             {
-                var task = await FirebaseApp.CheckAndFixDependenciesAsync();
-                if (task != DependencyStatus.Available)
+                var dependencyStatus = await FirebaseApp.CheckAndFixDependenciesAsync();
+                if (dependencyStatus != DependencyStatus.Available)
                 {
-                    Debug.LogError($"Firebaseの依存関係が利用できません: {task}");
+                    Debug.LogError($"Firebaseの依存関係が利用できません: {dependencyStatus}");
                     // Returning here leaves _initialized false, so all later writes are skipped.
                     return;
                 }

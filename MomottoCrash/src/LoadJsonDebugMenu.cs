@@ -53,8 +53,8 @@ namespace MomottoCrash
 
             try
             {
-                var param = JsonUtility.FromJson<SaveData>(json);
-                if (param == null)
+                var saveData = JsonUtility.FromJson<SaveData>(json);
+                if (saveData == null)
                 {
                     Debug.LogError("jsonデータが不正です");
                     return;
@@ -62,7 +62,7 @@ namespace MomottoCrash
 
                 // The restored data is written and the app then quits, so the data in memory
                 // cannot overwrite the restored file.
-                SaveManagerUtil.Save(param);
+                SaveManagerUtil.Save(saveData);
                 Debug.Log("セーブデータをJsonから読み込みました");
                 MornApp.Quit();
             }

@@ -84,7 +84,7 @@ namespace MomottoCrash
             builder.RegisterInstance(_gameInputCalculator);
 
             DebugManager.instance.enableRuntimeUI = false;
-            Application.targetFrameRate = 60;
+            Application.targetFrameRate = GameConstants.TARGET_FRAME_RATE;
             Cursor.visible = false;
 
             // Registration happens synchronously before the first await, so FirebaseService is
@@ -134,9 +134,7 @@ namespace MomottoCrash
             if (data.FullScreen)
             {
                 var resolution = Screen.currentResolution;
-                var width = resolution.width;
-                var height = resolution.height;
-                Screen.SetResolution(width, height, FullScreenMode.FullScreenWindow);
+                Screen.SetResolution(resolution.width, resolution.height, FullScreenMode.FullScreenWindow);
             }
             else
             {

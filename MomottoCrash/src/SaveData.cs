@@ -196,8 +196,8 @@ namespace MomottoCrash
             if (index >= 0) return VolumeValueList[index];
 
             VolumeKeyList.Add(key.Key);
-            VolumeValueList.Add(0.8f);
-            return 0.8f;
+            VolumeValueList.Add(Const.DefaultVolume);
+            return Const.DefaultVolume;
         }
 
         /// <summary>

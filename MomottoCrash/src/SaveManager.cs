@@ -99,7 +99,7 @@ namespace MomottoCrash
         {
             var nativeSafeAreaSize = new Vector2Int(1920, 1080);
 
-            return SaveData.CreateNew("0.0.1",
+            return SaveData.CreateNew(Const.SaveVer,
                 "jp",
                 nativeSafeAreaSize);
         }

@@ -22,9 +22,9 @@ namespace MomottoCrash
         private async UniTaskVoid OnStateBeginAwait()
         {
             var uniTasks = new List<UniTask>();
-            foreach (var t in _audioClips)
+            foreach (var clip in _audioClips)
             {
-                uniTasks.Add(MornBeatUtil.LoadAsync(t));
+                uniTasks.Add(MornBeatUtil.LoadAsync(clip));
             }
 
             await UniTask.WhenAll(uniTasks);
