@@ -162,7 +162,7 @@ namespace MomottoCrash
 		    // entries from "\r\n" splits add no ticks.
 		    string[] lines = asset.text.Replace(" ", "").Split(new char[] { '\n', '\r' });
 
-		    int curLine = 0;
+		    int curTick = 0;
 		    foreach (var line in lines)
 		    {
 			    for (int i = 0; i < line.Length; i++)
@@ -172,9 +172,9 @@ namespace MomottoCrash
 				    {
 					    // On a tick, 1 opens the next guide and 2 closes it; any other character
 					    // only moves the tick on.
-					    _logTable[curLine] = (keyChar == '1') ? 1 : 2;
+					    _logTable[curTick] = (keyChar == '1') ? 1 : 2;
 				    }
-				    curLine++;
+				    curTick++;
 			    }
 		    }
 	    }
@@ -392,7 +392,7 @@ namespace MomottoCrash
 		    }		
 
 		    // ソウルフェーズがおわったら	
-		    if (this._curColomn == 4 || this._curColomn == 5 || this._curColomn == 6)
+		    if (this._curColomn == _colomnPhaseSoul || this._curColomn == 5 || this._curColomn == 6)
 		    {
 			    this._curColomn = 7;
 
@@ -405,7 +405,7 @@ namespace MomottoCrash
 		    }
 
 		    // ウイルスフェーズがおわったら	
-		    if (this._curColomn == 8 || this._curColomn == 9 || this._curColomn == 10)
+		    if (this._curColomn == _colomnPhaseVirus || this._curColomn == 9 || this._curColomn == 10)
 		    {
 			    this._curColomn = 11;
 			    Debug.Log("change phase : _colomnPhaseCat");

@@ -75,8 +75,8 @@ namespace MomottoCrash.Story
             var targetFrameRate = Application.targetFrameRate;
             // Each update advances the count by 24/targetFrameRate units. At 60 fps that is 0.4
             // per update, so a _waitFrame of 24 is reached after 60 updates, or one second.
-            var second = 24f / targetFrameRate;
-            if (_elapsedFrame * second >= _waitFrame)
+            var framesPerUpdate = 24f / targetFrameRate;
+            if (_elapsedFrame * framesPerUpdate >= _waitFrame)
             {
                 Transition(_next);
             }

@@ -34,9 +34,9 @@ namespace MomottoCrash.Story
         {
             _elapsedFrame++;
             var targetFrameRate = Application.targetFrameRate;
-            var second = 24f / targetFrameRate;
+            var framesPerUpdate = 24f / targetFrameRate;
             var frame = _frameEnd - _frameStart;
-            if (_elapsedFrame * second >= frame)
+            if (_elapsedFrame * framesPerUpdate >= frame)
             {
                 Transition(_next);
             }
